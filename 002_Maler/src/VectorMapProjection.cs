@@ -1,0 +1,23 @@
+namespace Maler
+{
+	/// <summary>
+	/// Поддерживаемые проекции
+	/// </summary>
+	public enum VectorMapProjection
+	{
+		/// <summary>
+		/// Линейная интерполяция между точками, сфера не учитывается
+		/// </summary>
+		LatLonProjection,
+
+		/// <summary>
+		/// Сферическая Меркатора
+		/// </summary>
+		SphericalProjection,
+
+		/// <summary>
+		/// Ellipsoidal Mercator
+		/// </summary>
+		EllipticProjection
+	}
+}
