@@ -4,14 +4,12 @@ namespace Maler
 {
     public partial class PaletteInfoArray
     {
-        internal static double DegreeFactor;
-
         /// <summary>
         /// Returns the central angle between two lat/lng points given in degrees, scaled by
         /// DegreeFactor. The numerator and denominator are the sine and cosine parts of the angle,
         /// combined through a single arctangent.
         /// </summary>
-        internal static double ComputeSphericalAngle(double lat1, double lng1, double lat2, double lng2)
+        internal static double Vincenty(double lat1, double lng1, double lat2, double lng2)
         {
             double result = 0;
             // Identical points return 0 right away, without any trigonometry.
@@ -23,10 +21,10 @@ namespace Maler
             {
                 // The inputs are degrees and are converted to radians before Math.Sin and
                 // Math.Cos, which take radians.
-                lng1 *= HandleMapAbstract.DegToRad;
-                lat1 *= HandleMapAbstract.DegToRad;
-                lng2 *= HandleMapAbstract.DegToRad;
-                lat2 *= HandleMapAbstract.DegToRad;
+                lng1 *= VectorMapAbstract.PiDev180;
+                lat1 *= VectorMapAbstract.PiDev180;
+                lng2 *= VectorMapAbstract.PiDev180;
+                lat2 *= VectorMapAbstract.PiDev180;
 
                 double cosLat1 = Math.Cos(lat1);
                 double cosLat2 = Math.Cos(lat2);
@@ -39,12 +37,21 @@ namespace Maler
                 double termB = ((cosLat1 * sinLat2 - sinLat1 * cosLat2 * cosDelta) * (cosLat1 * sinLat2 - sinLat1 * cosLat2 * cosDelta));
                 double numerator = Math.Sqrt(termA + termB);
                 double denominator = sinLat1 * sinLat2 + cosLat1 * cosLat2 * cosDelta;
-                result = Math.Atan(numerator / denominator) * DegreeFactor;
+                result = Math.Atan(numerator / denominator) * MainAxis;
 
                 return result;
             }
         }
 
+
+        /// <summary>
+        /// Index of the palette entry with this type code in the whole array, or -1.
+        /// </summary>
+        internal static int TypeFind(PaletteInfo[] array, int code)
+        {
+            int index;
+            return BinarySearchCode(array, array.Length, code, out index) ? index : -1;
+        }
 
         /// <summary>
         /// Searches the first count entries, which are assumed to be sorted ascending by Code. It

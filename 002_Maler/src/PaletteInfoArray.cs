@@ -22,11 +22,11 @@ namespace Maler
 
         internal static int PointPalCount;
 
-        internal static VectorMapProjection Projection;
+        internal static GeoClasses.MapProjection ProjectionMercator;
 
         internal static bool IsLoaded;
 
-        internal static int[] PolygonIndices;
+        internal static int[] ArrayLayersMp;
 
         internal static int[] PolylineIndices;
 
@@ -34,13 +34,13 @@ namespace Maler
 
         internal static int[] PointIndices;
 
-        internal static double[] Scales;
+        internal static double[] ArraySpeedLimit;
 
-        internal static double DegreeFactor;
+        internal static double MainAxis;
 
         internal static double OriginY;
 
-        internal static double ExtentWest;
+        internal static double eccentricity;
 
         internal static double ExtentEast;
 
@@ -54,12 +54,16 @@ namespace Maler
 
         internal static double OffsetX;
 
-        internal static double OffsetY;
+        internal static double N2;
 
-        internal static double MinLatitude;
+        internal static double N4;
 
-        internal static double MaxLatitude;
+        internal static double N6;
 
-        internal static double MinLongitude;
+        internal static double N8;
+
+        internal const int MaxPluginsZoom = 10;
+
+        internal static bool FlagOfTheTextOnTheLine;
     }
 }

@@ -22,12 +22,12 @@ namespace Maler
 		/// <summary>
 		/// Every index starts at -1, which no zero-based position can equal.
 		/// </summary>
-		internal int SelectionStart = -1;
-		internal int SelectionEnd = -1;
-		internal int HoverIndex = -1;
-		internal int FocusIndex = -1;
-		internal int AnchorIndex = -1;
-		internal int CaretIndex = -1;
+		internal int LSelectPointers = -1;
+		internal int LSelectPolyline = -1;
+		internal int LSelectPolygone = -1;
+		internal int ISelectPointers = -1;
+		internal int ISelectPolyline = -1;
+		internal int ISelectPolygone = -1;
 	}
 
 	/// <summary>
@@ -35,26 +35,28 @@ namespace Maler
 	/// </summary>
 	public class PaletteInfo	{
 		public int		Code; 
-		internal Color	PrimaryColor;
-		internal Color	SecondaryColor;
-		internal int	RangeStart;
-		internal int	RangeEnd;
-		internal DashStyle PrimaryDashStyle;
-		internal DashStyle SecondaryDashStyle;
-		internal int LineWidth;
-		internal bool	IsVisible ;
-		internal int	Alpha;
-		internal bool	IsEnabled;
-		internal int	Priority;
+		internal Color	Color;
+		internal Color	TooColor;
+		internal int	ZoomText;
+		internal int	ZoomType;
+		internal DashStyle TypeLine;
+		internal DashStyle TooTypeLine;
+		internal int Width;
+		internal bool	YesNo ;
+		internal int	LayerPriority;
+		internal bool	UseSlopeCenter;
+		internal int	WidthToo;
 		internal int	Weight;
 		internal bool	IsBold;
 		internal bool	IsItalic;
 		internal bool	IsUnderlined;
-		internal Color	FillColor;
+		internal Color	FontColor;
 		internal int	Offset;
-		internal Bitmap	Texture;
+		internal Bitmap	ImagePoi;
 		internal string	Label;
 		internal FontStyle TextStyle = FontStyle.Regular;
+		internal Font	font;
+		internal int	ImageWidthOfTwo, ImageHeightOfTwo, ImageSelWidth, ImageSelHeight, ImageSelWidthOfTwo, ImageSelHeightOfTwo, ImageOffsetTextY;
 
 
 		internal  PaletteInfo(  
@@ -85,33 +87,47 @@ namespace Maler
 			Code = _Code; 
 			// The unchecked cast keeps all 32 bits, so the top byte becomes alpha: 0xFF0000FF
 			// gives opaque blue, while a value below 0x01000000 gives a fully transparent colour.
-			PrimaryColor = Color.FromArgb((int)_pText);
-			SecondaryColor = Color.FromArgb((int)_pPointer);
-			RangeStart = _pMin;
-			RangeEnd = _pMax;
-			PrimaryDashStyle = _pArrow1;
-			SecondaryDashStyle = _pArrow2;
-			LineWidth = _pLine;
-			IsVisible = _pPoint;
-			// A byte keeps Alpha within 0 to 255.
-			Alpha = _pArrow;
-			IsEnabled = _pShare;
-			Priority = _pMissSegm;
+			Color = Color.FromArgb((int)_pText);
+			TooColor = Color.FromArgb((int)_pPointer);
+			ZoomText = _pMin;
+			ZoomType = _pMax;
+			TypeLine = _pArrow1;
+			TooTypeLine = _pArrow2;
+			Width = _pLine;
+			YesNo = _pPoint;
+			// A byte keeps LayerPriority within 0 to 255.
+			LayerPriority = _pArrow;
+			UseSlopeCenter = _pShare;
+			WidthToo = _pMissSegm;
 			Weight = _SplitType;
 			IsBold = _Bold;
 			IsItalic = _Italic;
 			IsUnderlined = _Underline;
-			FillColor = Color.FromArgb((int)_Fill);
+			FontColor = Color.FromArgb((int)_Fill);
 			// Values of 3 or more collapse to 0; lower values, negatives included, are kept, so 5
 			// becomes 0 and 2 stays 2.
 			Offset = _Laying >=3? 0 : _Laying;
-			Texture = _Pic;
+			ImagePoi = _Pic;
 			Label = _Descript;
 
 			// Flags are OR'ed onto Regular, so all three set gives Bold | Italic | Underline.
 			if (IsItalic) TextStyle|=FontStyle.Italic;
 			if (IsUnderlined) TextStyle|=FontStyle.Underline;
 			if (IsBold) TextStyle|=FontStyle.Bold;
+			font = new Font("Tahoma", Weight, TextStyle);
+
+			// The icon is centred on the point, its selection frame is 2 pixels wider on each
+			// side and its label starts under it.
+			if (ImagePoi != null)
+			{
+				ImageWidthOfTwo = ImagePoi.Width / 2;
+				ImageHeightOfTwo = ImagePoi.Height / 2;
+				ImageSelWidth = ImagePoi.Width + 4;
+				ImageSelHeight = ImagePoi.Height + 4;
+				ImageSelWidthOfTwo = ImageSelWidth / 2;
+				ImageSelHeightOfTwo = ImageSelHeight / 2;
+				ImageOffsetTextY = ImageHeightOfTwo;
+			}
 		}
 	}
 }

@@ -598,7 +598,7 @@ namespace Maler
                             Type[i + 6] = (int)maxPointX;
                             Type[i + 7] = (int)maxPointY;
                             //
-                            int resalt_Pipy = PaletteInfoArray.TypeFind(this.PaletteInfoArray.PolygonePalItems, current_type);
+                            int resalt_Pipy = PaletteInfoArray.TypeFind(PaletteInfoArray.PolygonePalItems, current_type);
                             // An unknown type falls back to the last palette entry, so IndexObject
                             // is always a valid index.
                             Information.IndexObject = ((resalt_Pipy == -1) ? PaletteInfoArray.PolygonePalItems.Length - 1 : resalt_Pipy);
@@ -673,7 +673,7 @@ namespace Maler
                             Type[i + 6] = (int)maxPointX;
                             Type[i + 7] = (int)maxPointY;
                             //
-                            int resalt_Pipy = PaletteInfoArray.TypeFind(this.PaletteInfoArray.PolylinePalItems, current_type);
+                            int resalt_Pipy = PaletteInfoArray.TypeFind(PaletteInfoArray.PolylinePalItems, current_type);
                             Information.IndexObject = ((resalt_Pipy == -1) ? PaletteInfoArray.PolylinePalItems.Length - 1 : resalt_Pipy);
                             //Точка внутреннего объета не рисуется.
                             Information.innerPolygon = false;
@@ -746,7 +746,7 @@ namespace Maler
                             Type[i + 6] = (int)x1;
                             Type[i + 7] = (int)x2;
                             //
-                            int resalt_Pipy = PaletteInfoArray.TypeFind(this.PaletteInfoArray.PointPalItems, current_type);
+                            int resalt_Pipy = PaletteInfoArray.TypeFind(PaletteInfoArray.PointPalItems, current_type);
                             Information.IndexObject = ((resalt_Pipy == -1) ? PaletteInfoArray.PointPalItems.Length - 1 : resalt_Pipy);
                             //Точка внутреннего объета не рисуется.
                             Information.innerPolygon = false;
@@ -807,7 +807,7 @@ namespace Maler
                             //
                             int current_lenth = Type[i + 1];
 
-                            int resalt_Pipy = PaletteInfoArray.TypeFind(this.PaletteInfoArray.PolygonePalItems, current_type);
+                            int resalt_Pipy = PaletteInfoArray.TypeFind(PaletteInfoArray.PolygonePalItems, current_type);
                             Information.IndexObject = ((resalt_Pipy == -1) ? PaletteInfoArray.PolygonePalItems.Length - 1 : resalt_Pipy);
                             //Флаг вложенного объекта.
                             if ((Type[i + 2] & 65536) != 0)
@@ -848,7 +848,7 @@ namespace Maler
                             int current_type = Type[i];
                             int current_lenth = Type[i + 1];
 
-                            int resalt_Pipy = PaletteInfoArray.TypeFind(this.PaletteInfoArray.PolylinePalItems, current_type);
+                            int resalt_Pipy = PaletteInfoArray.TypeFind(PaletteInfoArray.PolylinePalItems, current_type);
                             Information.IndexObject = ((resalt_Pipy == -1) ? PaletteInfoArray.PolylinePalItems.Length - 1 : resalt_Pipy);
                             //Точка внутреннего объета не рисуется.
                             Information.innerPolygon = false;
@@ -907,7 +907,7 @@ namespace Maler
                             int current_type = Type[i];
                             int current_lenth = Type[i + 1];
                             //
-                            int resalt_Pipy = PaletteInfoArray.TypeFind(this.PaletteInfoArray.PointPalItems, current_type);
+                            int resalt_Pipy = PaletteInfoArray.TypeFind(PaletteInfoArray.PointPalItems, current_type);
                             Information.IndexObject = ((resalt_Pipy == -1) ? PaletteInfoArray.PointPalItems.Length - 1 : resalt_Pipy);
                             //Точка внутреннего объета не рисуется.
                             Information.innerPolygon = false;

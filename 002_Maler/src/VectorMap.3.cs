@@ -561,7 +561,7 @@ namespace Maler
                                 }
                                 // An object is marked as a 3D house only when its palette enables
                                 // this and a 3D mode is active.
-                                if (PalitraInst.YesNo && typeMode3D != TypeMode3D.Normal)
+                                if (PalitraInst.YesNo && typeMode3D != TypeMode3D.Disable3D)
                                 {
                                     DinamicTempPolygon.EnableHouse3D = true;
                                 }
@@ -763,7 +763,7 @@ namespace Maler
                                         }
                                     }
                                 }
-                                if (PalitraInst.YesNo && typeMode3D != TypeMode3D.Normal)
+                                if (PalitraInst.YesNo && typeMode3D != TypeMode3D.Disable3D)
                                 {
                                     DinamicTempPolygon.EnableHouse3D = true;
                                 }

@@ -11,7 +11,7 @@ namespace Maler
 	/// street-by-street report of a track. Polylines are read from a flat int array per level of
 	/// detail.
 	/// </summary>
-	public class VectorMap:VectorMapAbstract
+	public partial class VectorMap:VectorMapAbstract
 	{
 		#region Константы
 		private const string MassCharHandleVector = "Векторная карта АвтоГРАФ";

@@ -1,9 +1,9 @@
-namespace Maler
+namespace GeoClasses
 {
 	/// <summary>
 	/// Поддерживаемые проекции
 	/// </summary>
-	public enum VectorMapProjection
+	public enum MapProjection
 	{
 		/// <summary>
 		/// Линейная интерполяция между точками, сфера не учитывается
