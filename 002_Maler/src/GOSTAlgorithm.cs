@@ -3,7 +3,7 @@ using System;
 namespace Maler
 {
     // класс для работы с алгоритмом шифрования ГОСТ 28147-89
-    internal class GOSTAlgorithm
+    public class GOSTAlgorithm
     {
         // длина таблиц подстановки
         private const int length = 256;
@@ -48,7 +48,7 @@ namespace Maler
         /// The arrays are stored by reference, not copied; iv needs at least 2 words and key at
         /// least 8, or gostcrypt goes out of range.
         /// </summary>
-        internal GOSTAlgorithm(UInt32[] iv, UInt32[] key)
+        public GOSTAlgorithm(UInt32[] iv, UInt32[] key)
         {
             _iv = iv;
             _key = key;
@@ -64,7 +64,7 @@ namespace Maler
         }
 
         // метод шифрования (64-битный режим гаммирования)
-        internal void gostofb(byte[] InArray, int startIndexIn, byte[] OutArray, int startIndexOut, int len)
+        public void gostofb(byte[] InArray, int startIndexIn, byte[] OutArray, int startIndexOut, int len)
         {
             // The counter starts again from the encrypted iv on every call, so each call encrypts
             // its buffer independently and two calls never continue one stream.
