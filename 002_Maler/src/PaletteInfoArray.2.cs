@@ -37,7 +37,7 @@ namespace Maler
                 double termB = ((cosLat1 * sinLat2 - sinLat1 * cosLat2 * cosDelta) * (cosLat1 * sinLat2 - sinLat1 * cosLat2 * cosDelta));
                 double numerator = Math.Sqrt(termA + termB);
                 double denominator = sinLat1 * sinLat2 + cosLat1 * cosLat2 * cosDelta;
-                result = Math.Atan(numerator / denominator) * MainAxis;
+                result = Math.Atan2(numerator, denominator) * MainAxis;
 
                 return result;
             }

@@ -546,7 +546,7 @@ namespace Maler
                                     }
                                 }
 
-                                if (checkpoin && IntTraffPoints.Length > 0)
+                                if (checkpoin && CountIntTraffPoints > 0)
                                 {
                                     // IntTraffPoints is read as triples with the node id in the
                                     // middle slot, hence the start at 1 and the step of 3.
@@ -637,7 +637,7 @@ namespace Maler
                                     }
                                 }
 
-                                if (checkpoin && IntTraffPoints.Length > 0)
+                                if (checkpoin && CountIntTraffPoints > 0)
                                 {
                                     for (int k = 1; k < IntTraffPoints.Length; k += 3)
                                     {

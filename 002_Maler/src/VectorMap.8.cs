@@ -120,7 +120,7 @@ namespace Maler
 					// A second click on the shown object toggles its info off.
 					FunctionPointInfo = !(FunctionPointInfo && iPointArrayInfo == j / 10);
 					iPointArrayInfo = j / 10;
-					strPointName = SelectedObjectInfo(point, points, j, StringArrayPointers[typeMoveMap][j / 10], AllInfArrayPointers[typeMoveMap][j / 10], MassCharFROMPointers);
+					strPointName = SelectedObjectInfo(point, points, j, StringArrayPointers[typeMoveMap], AllInfArrayPointers[typeMoveMap], j / 10, MassCharFROMPointers);
 				}
 
 				if (isPointSelected)
@@ -206,7 +206,7 @@ namespace Maler
 				CurrentConfigurationMap.IndexSelectPolyline = selectedPolyline;
 				flagObjectFound = true;
 				FunctionPolylineInfo = !(FunctionPolylineInfo && iPolylineArrayInfo == selectedPolyline);
-				strPolylineName = SelectedObjectInfo(polyline, polylines, selectedPolylineOffset, StringArrayPolyline[typeMoveMap][selectedPolyline], AllInfArrayPolyline[typeMoveMap][selectedPolyline], MassCharFROMPolyline);
+				strPolylineName = SelectedObjectInfo(polyline, polylines, selectedPolylineOffset, StringArrayPolyline[typeMoveMap], AllInfArrayPolyline[typeMoveMap], selectedPolyline, MassCharFROMPolyline);
 			}
 
 			///////////////////////////////////////////// Просмотр полигональных объектов
@@ -289,7 +289,7 @@ namespace Maler
 				FunctionPolygoneInfo = !(FunctionPolygoneInfo && iPolygoneArrayInfo == polygoneArrayInfo);
 				CurrentConfigurationMap.IndexSelectPolygone = polygoneArrayInfo;
 				PaletteInfo polygone = PaletteInfoArray.PolygonePalItems[polygoneTypes[polygoneArrayInfo].IndexObject];
-				strPolygonName = SelectedObjectInfo(polygone, polygones, polygonArrayInfoMemory, StringArrayPolygone[typeMoveMap][polygoneArrayInfo], AllInfArrayPolygone[typeMoveMap][polygoneArrayInfo], MassCharFROMPolygone);
+				strPolygonName = SelectedObjectInfo(polygone, polygones, polygonArrayInfoMemory, StringArrayPolygone[typeMoveMap], AllInfArrayPolygone[typeMoveMap], polygoneArrayInfo, MassCharFROMPolygone);
 			}
 
 			// Only one kind is found in practice: flagObjectFound stops the later searches.
@@ -306,11 +306,12 @@ namespace Maler
 		/// of the record and the object's row of the map's SQLite base (ExtDbIdx). Any failure gives
 		/// an empty text.
 		/// </summary>
-		private string SelectedObjectInfo(PaletteInfo palette, int[] data, int offset, string label, string allInf, string tableDb)
+		private string SelectedObjectInfo(PaletteInfo palette, int[] data, int offset, string[] labels, string[] allInfs, int index, string tableDb)
 		{
 			string info, buf;
 			try
 			{
+				string label = labels[index], allInf = allInfs[index];
 				info = String.Format("Объект: {0}", palette.Label);
 				if (label.Length > 0)
 					info += String.Format("\n{0}", TrimOverhead(label));
