@@ -156,6 +156,22 @@ namespace Tests
 		}
 
 		[Fact]
+		public void DrawsTheTileOverTheTown()
+		{
+			VectorMap map = Open(Town);
+			int zoom = 15, n = 1 << zoom;
+			double lat = 55.755 * Math.PI / 180;
+			int x = (int)((37.608 + 180) / 360 * n);
+			int y = (int)((1 - Math.Log(Math.Tan(lat) + 1 / Math.Cos(lat)) / Math.PI) / 2 * n);
+
+			Bitmap tile = new Bitmap(256, 256);
+			Assert.True(map.DrawTileMap(x, y, zoom, tile, new SettingsVectorMaps()));
+			tile.Save(Path.Combine(Path.GetTempPath(), "maler-tile.png"), ImageFormat.Png);
+			Assert.NotEqual(Color.FromArgb(255, 255, 255), tile.GetPixel(128, 128));
+			Assert.False(map.DrawTileMap(0, 0, zoom, new Bitmap(256, 256), new SettingsVectorMaps()));
+		}
+
+		[Fact]
 		public void ScreenAndGeoRoundTrip()
 		{
 			VectorMap map = Open(Town);
