@@ -114,7 +114,7 @@ namespace Maler
 				Area(0xFFFF, "Area",                    0xFFE8E0D0, 0xFFC0B8A8,   6,  7,  2),
 			};
 			PointPalItems = new PaletteInfo[] {
-				//    Code    Name                      Colour      Zoom Text Icon   Font
+				//  Code    Name                      Colour      Zoom Text Icon   Font
 				Poi(0x0100, "Megapolis",              0xFF000000,   1,  1, false, 12),
 				Poi(0x0200, "Metropolis",             0xFF000000,   1,  1, false, 12),
 				Poi(0x0300, "Large city",             0xFF000000,   2,  2, false, 11),
