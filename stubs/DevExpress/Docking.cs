@@ -72,7 +72,10 @@ namespace DevExpress.XtraBars.Docking
 	public class DockPanel : Panel
 	{
 		private const int CaptionHeight = 20;
+		private const int SizingEdge = 4;
 		private DockingStyle dock;
+		private Point dragStart;
+		private Size dragSize = Size.Empty;
 
 		public DockPanel()
 		{
@@ -106,9 +109,10 @@ namespace DevExpress.XtraBars.Docking
 		{
 			get
 			{
+				Rectangle area = ContentBounds;
 				if (HasPanels)
-					return ClientRectangle;
-				return new Rectangle(0, CaptionHeight, ClientSize.Width, Math.Max(0, ClientSize.Height - CaptionHeight));
+					return area;
+				return new Rectangle(area.X, area.Y + CaptionHeight, area.Width, Math.Max(0, area.Height - CaptionHeight));
 			}
 		}
 
@@ -117,9 +121,37 @@ namespace DevExpress.XtraBars.Docking
 			get { return Controls.OfType<DockPanel>().Any(); }
 		}
 
+		/// <summary>The client area less the edge that sizes a panel docked to the form.</summary>
+		private Rectangle ContentBounds
+		{
+			get
+			{
+				Rectangle area = ClientRectangle;
+				if (base.Dock == DockStyle.Left || base.Dock == DockStyle.Right)
+					area.Width = Math.Max(0, area.Width - SizingEdge);
+				if (base.Dock == DockStyle.Top || base.Dock == DockStyle.Bottom)
+					area.Height = Math.Max(0, area.Height - SizingEdge);
+				if (base.Dock == DockStyle.Right)
+					area.X += SizingEdge;
+				if (base.Dock == DockStyle.Bottom)
+					area.Y += SizingEdge;
+				return area;
+			}
+		}
+
+		private Rectangle CaptionBounds
+		{
+			get { return new Rectangle(ContentBounds.X, ContentBounds.Y, ContentBounds.Width, CaptionHeight); }
+		}
+
 		private Rectangle CloseButtonBounds
 		{
-			get { return new Rectangle(ClientSize.Width - CaptionHeight + 2, 2, CaptionHeight - 4, CaptionHeight - 4); }
+			get { return new Rectangle(CaptionBounds.Right - CaptionHeight + 2, CaptionBounds.Y + 2, CaptionHeight - 4, CaptionHeight - 4); }
+		}
+
+		private bool OnSizingEdge(Point point)
+		{
+			return (base.Dock != DockStyle.None && base.Dock != DockStyle.Fill) && !ContentBounds.Contains(point) && ClientRectangle.Contains(point);
 		}
 
 		/// <summary>Inside another panel the place is set by that panel; elsewhere by the form's docking.</summary>
@@ -163,12 +195,13 @@ namespace DevExpress.XtraBars.Docking
 		{
 			base.OnLayout(e);
 			DockPanel[] panels = Controls.OfType<DockPanel>().Where(panel => panel.Visible).ToArray();
+			Rectangle area = ContentBounds;
 			int total = panels.Sum(panel => Math.Max(1, panel.OriginalSize.Height));
 			int top = 0;
 			for (int i = 0; i < panels.Length; i++)
 			{
-				int height = i == panels.Length - 1 ? ClientSize.Height - top : ClientSize.Height * Math.Max(1, panels[i].OriginalSize.Height) / total;
-				panels[i].SetBounds(0, top, ClientSize.Width, height);
+				int height = i == panels.Length - 1 ? area.Height - top : area.Height * Math.Max(1, panels[i].OriginalSize.Height) / total;
+				panels[i].SetBounds(area.X, area.Y + top, area.Width, height);
 				top += height;
 			}
 		}
@@ -190,7 +223,7 @@ namespace DevExpress.XtraBars.Docking
 			base.OnPaint(e);
 			if (HasPanels)
 				return;
-			Rectangle caption = new Rectangle(0, 0, ClientSize.Width, CaptionHeight);
+			Rectangle caption = CaptionBounds;
 			e.Graphics.FillRectangle(SystemBrushes.ActiveCaption, caption);
 			caption.Inflate(-4, 0);
 			if (Options.ShowCloseButton)
@@ -199,6 +232,45 @@ namespace DevExpress.XtraBars.Docking
 				TextFormatFlags.VerticalCenter | TextFormatFlags.Left | TextFormatFlags.EndEllipsis);
 			if (Options.ShowCloseButton)
 				ControlPaint.DrawCaptionButton(e.Graphics, CloseButtonBounds, CaptionButton.Close, ButtonState.Normal);
+		}
+
+		/// <summary>Dragging the inner edge of a panel docked to the form changes its width (or height).</summary>
+		protected override void OnMouseDown(MouseEventArgs e)
+		{
+			base.OnMouseDown(e);
+			if (e.Button != MouseButtons.Left || !OnSizingEdge(e.Location))
+				return;
+			dragStart = MousePosition;
+			dragSize = Size;
+			Capture = true;
+		}
+
+		protected override void OnMouseMove(MouseEventArgs e)
+		{
+			base.OnMouseMove(e);
+			if (dragSize.IsEmpty)
+			{
+				bool across = base.Dock == DockStyle.Left || base.Dock == DockStyle.Right;
+				Cursor = OnSizingEdge(e.Location) ? (across ? Cursors.VSplit : Cursors.HSplit) : Cursors.Default;
+				return;
+			}
+			int dx = MousePosition.X - dragStart.X;
+			int dy = MousePosition.Y - dragStart.Y;
+			if (base.Dock == DockStyle.Left)
+				Width = Math.Max(SizingEdge + 20, dragSize.Width + dx);
+			else if (base.Dock == DockStyle.Right)
+				Width = Math.Max(SizingEdge + 20, dragSize.Width - dx);
+			else if (base.Dock == DockStyle.Top)
+				Height = Math.Max(SizingEdge + CaptionHeight, dragSize.Height + dy);
+			else if (base.Dock == DockStyle.Bottom)
+				Height = Math.Max(SizingEdge + CaptionHeight, dragSize.Height - dy);
+		}
+
+		protected override void OnMouseUp(MouseEventArgs e)
+		{
+			base.OnMouseUp(e);
+			dragSize = Size.Empty;
+			Capture = false;
 		}
 
 		/// <summary>The close button hides the panel and raises ClosedPanel.</summary>

@@ -315,10 +315,7 @@ namespace DevExpress.XtraBars
 			{
 				caption = value;
 				foreach (ToolStripItem entry in entries)
-				{
 					entry.Text = value;
-					entry.ToolTipText = value;
-				}
 			}
 		}
 
@@ -359,7 +356,6 @@ namespace DevExpress.XtraBars
 			ToolStripItem entry = CreateEntry(strip);
 			BarItemLink link = new BarItemLink(this, entry);
 			entry.Text = caption;
-			entry.ToolTipText = caption;
 			entry.Enabled = enabled;
 			if (ItemAppearance.Normal.UsedFont != null)
 				entry.Font = ItemAppearance.Normal.UsedFont;
@@ -380,9 +376,22 @@ namespace DevExpress.XtraBars
 			return new ToolStripButton();
 		}
 
+		/// <summary>A click on an entry closes the menus it is in, then raises ItemClick.</summary>
 		protected virtual void OnClick(BarItemLink link)
 		{
+			CloseMenus(link);
 			RaiseItemClick(link);
+		}
+
+		/// <summary>Closes the drop-down menus holding the entry, so a dialog opened by a handler is not left under an open menu.</summary>
+		protected static void CloseMenus(BarItemLink link)
+		{
+			ToolStripDropDown menu = link.Entry.Owner as ToolStripDropDown;
+			while (menu != null)
+			{
+				menu.Close();
+				menu = menu.OwnerItem == null ? null : menu.OwnerItem.Owner as ToolStripDropDown;
+			}
 		}
 
 		protected void RaiseItemClick(BarItemLink link)
@@ -411,6 +420,12 @@ namespace DevExpress.XtraBars
 			ToolStripDropDownItem entry = IsMenu(strip) ? (ToolStripDropDownItem)new ToolStripMenuItem() : new ToolStripDropDownButton();
 			LinksPersistInfo.AddTo(entry.DropDown);
 			return entry;
+		}
+
+		/// <summary>A click opens the sub-menu and leaves the menus open.</summary>
+		protected override void OnClick(BarItemLink link)
+		{
+			RaiseItemClick(link);
 		}
 	}
 
@@ -458,6 +473,7 @@ namespace DevExpress.XtraBars
 		/// <summary>A click toggles Checked, raises CheckedChanged, then ItemClick.</summary>
 		protected override void OnClick(BarItemLink link)
 		{
+			CloseMenus(link);
 			SetChecked(!isChecked, link);
 			RaiseItemClick(link);
 		}
@@ -526,6 +542,12 @@ namespace DevExpress.XtraBars
 			return entry;
 		}
 
+		/// <summary>A click in the entry goes to the text box and leaves the menus open.</summary>
+		protected override void OnClick(BarItemLink link)
+		{
+			RaiseItemClick(link);
+		}
+
 		private void CloseEditor(EditorPanel panel, ToolStripItem entry)
 		{
 			if (!panel.Editing)
@@ -546,13 +568,11 @@ namespace DevExpress.XtraBars
 			public EditorPanel()
 			{
 				label.AutoSize = true;
-				label.Location = new Point(4, 6);
 				Box.Width = 70;
-				Box.Top = 2;
 				Controls.Add(label);
 				Controls.Add(Box);
 				Box.Enter += delegate { Editing = true; };
-				Box.KeyPress += delegate { Editing = true; };
+				Box.KeyPress += delegate(object sender, KeyPressEventArgs e) { Editing = e.KeyChar != (char)Keys.Return; };
 			}
 
 			public override string Text
@@ -561,9 +581,22 @@ namespace DevExpress.XtraBars
 				set
 				{
 					label.Text = value;
-					Box.Left = label.PreferredWidth + 12;
-					Size = new Size(Box.Right + 4, Box.Height + 4);
+					FitToText();
 				}
+			}
+
+			protected override void OnFontChanged(EventArgs e)
+			{
+				base.OnFontChanged(e);
+				FitToText();
+			}
+
+			/// <summary>The caption on the left, the box after it, both centred in the height of the box.</summary>
+			private void FitToText()
+			{
+				Box.Location = new Point(label.PreferredWidth + 12, 2);
+				label.Location = new Point(4, 2 + (Box.Height - label.PreferredHeight) / 2);
+				Size = new Size(Box.Right + 4, Box.Height + 4);
 			}
 
 			internal void SetValue(object value)
