@@ -383,14 +383,14 @@ namespace DevExpress.XtraBars
 			RaiseItemClick(link);
 		}
 
-		/// <summary>Closes the drop-down menus holding the entry, so a dialog opened by a handler is not left under an open menu.</summary>
+		/// <summary>Closes the drop-down menus (and tool bar overflow) holding the entry, so a dialog opened by a handler is not left under an open menu.</summary>
 		protected static void CloseMenus(BarItemLink link)
 		{
-			ToolStripDropDown menu = link.Entry.Owner as ToolStripDropDown;
+			ToolStripDropDown menu = link.Entry.GetCurrentParent() as ToolStripDropDown;
 			while (menu != null)
 			{
 				menu.Close();
-				menu = menu.OwnerItem == null ? null : menu.OwnerItem.Owner as ToolStripDropDown;
+				menu = menu.OwnerItem == null ? null : menu.OwnerItem.GetCurrentParent() as ToolStripDropDown;
 			}
 		}
 
