@@ -583,7 +583,7 @@ namespace NavigatorShell {
             // 
             this.checkPointNameColumn.Caption = "Название";
             this.checkPointNameColumn.ColumnEdit = this.checkPointButtonEdit;
-            this.checkPointNameColumn.FieldName = "Name";
+            this.checkPointNameColumn.FieldName = "NameCheckPoint";
             this.checkPointNameColumn.Name = "NavLoca";
             this.checkPointNameColumn.OptionsColumn.AllowMove = false;
             this.checkPointNameColumn.OptionsColumn.ReadOnly = true;
@@ -665,7 +665,7 @@ namespace NavigatorShell {
             // 
             this.trackNameColumn.Caption = "Имя";
             this.trackNameColumn.ColumnEdit = this.trackButtonEdit;
-            this.trackNameColumn.FieldName = "Name";
+            this.trackNameColumn.FieldName = "NameFile";
             this.trackNameColumn.Name = "TNameTrack";
             this.trackNameColumn.OptionsColumn.AllowMove = false;
             this.trackNameColumn.OptionsColumn.ReadOnly = true;
