@@ -348,7 +348,7 @@ namespace Tests
             Assert.Equal("0A1B", gps.CRYPTO.HexStringData);
             Assert.True(gps.ProcessSentence(Sentence("CRYPTO,0G")));
             Assert.False(gps.CRYPTO.DataValid);
-            Assert.Equal(new[] { GPSEventType.CRYPTO, GPSEventType.CRYPTO }, events);
+            Assert.Equal(new[] { GPSEventType.CRYPTO, GPSEventType.CRYPTO }, events.ToArray());
         }
 
         [Fact]
