@@ -138,7 +138,7 @@ namespace NavigatorShell
 			{
 				File.WriteAllLines(path, track.Select(point => string.Join(";",
 					point.Lat.ToString("R", Invariant), point.Lng.ToString("R", Invariant), point.datatime.ToString("s", Invariant),
-					point.Speed.ToString("R", Invariant), point.DirectionCourse.ToString("R", Invariant), point.TrackBreak ? "1" : "0")), Encoding.UTF8);
+					point.Speed.ToString("R", Invariant), point.DirectionCourse.ToString("R", Invariant), point.TrackBreak ? "1" : "0")));
 				return true;
 			}
 			catch
