@@ -16,6 +16,7 @@ namespace ClassLibrary1
   using DevExpress.Utils;
   using Shared;
   using Maler;
+  using GeoClasses;
   using EmbeddedAssemblies;
 
   /// <summary>
@@ -223,10 +224,10 @@ namespace ClassLibrary1
     private TypeMode3D vanenabledisable3d;
 
     /// Основная карта и её объекты
-    private HandleMap oMPMapInfo;
+    private VectorMap oMPMapInfo;
 
     /// Графическая реализация маршрута
-    private Graf graf;
+    private Graph graf;
 
     /// <summary>
     /// флаг отмены построения карты
@@ -575,7 +576,7 @@ namespace ClassLibrary1
       barItemDist.Caption = "Расстояние (0, 123)";
       barItemDist.Id = 28;
       barItemDist.Name = "barItemDist";
-      barItemDist.Tag = ((byte)(10));
+      barItemDist.Tag = (-1);
       barItemDist.ItemClick += new DevExpress.XtraBars.ItemClickEventHandler(barItemYear_ItemClick);
       // 
       // barSubItem2
@@ -734,8 +735,8 @@ namespace ClassLibrary1
       // 
       // saveFileDialog1
       // 
-      saveFileDialog1.DefaultExt = "m3g";
-      saveFileDialog1.Filter = "MainMap files (*.m3g)|*.m3g|All files (*.*)|*.*";
+      saveFileDialog1.DefaultExt = "agv";
+      saveFileDialog1.Filter = "MainMap files (*.agv)|*.agv|All files (*.*)|*.*";
       // 
       // timer1
       // 
@@ -910,11 +911,11 @@ namespace ClassLibrary1
       {
         string str = null;
 
-        SettingsForMaps ssettingsformaps = new SettingsForMaps();
+        SettingsVectorMaps ssettingsformaps = new SettingsVectorMaps();
         ssettingsformaps.DeltaMouseX = Dmx;
         ssettingsformaps.DeltaMouseY = Dmy;
-        ssettingsformaps.InMertrPerSm = inmertrpersm;
-        ssettingsformaps.MeinZoom = meinzoom;
+        ssettingsformaps.MeterPerCentimeter = inmertrpersm;
+        ssettingsformaps.Zoom = meinzoom;
         ssettingsformaps.levelOfDetail = levelOfDetail;
         ssettingsformaps.abortDrawEvent = null;
 
@@ -972,10 +973,10 @@ namespace ClassLibrary1
         return;
       }
 
-      SettingsForMaps ssettingsformaps = new SettingsForMaps();
+      SettingsVectorMaps ssettingsformaps = new SettingsVectorMaps();
       ssettingsformaps.DeltaMouseX = Dmx;
       ssettingsformaps.DeltaMouseY = Dmy;
-      ssettingsformaps.MeinZoom = meinzoom;
+      ssettingsformaps.Zoom = meinzoom;
 
       PointDouble valueP = new PointDouble();
       // The right-click screen position is packed as Latitude = Y and Longitude = X, which is the
@@ -985,7 +986,7 @@ namespace ClassLibrary1
 
       PointDouble valueL = new PointDouble();
 
-      bool resultin = oMPMapInfo.InversePoint(valueL, valueP, ssettingsformaps);
+      bool resultin = oMPMapInfo.ScreenToGeo(valueL, valueP, ssettingsformaps);
       // A third click starts a new pair. A full pair is discarded before the new start point is
       // taken.
       if (GHPointsBeginEnd.Count >= 2)
@@ -1211,7 +1212,7 @@ namespace ClassLibrary1
     /// </summary>
     private void InfoClick(object sender, ItemClickEventArgs e)
     {
-      VectorMap.XtraInfoModulForm infomodulform = new VectorMap.XtraInfoModulForm();
+      XtraInfoModulForm infomodulform = new XtraInfoModulForm();
       DialogResult hostForDialog = infomodulform.ShowDialog(this);
     }
 
@@ -1221,15 +1222,15 @@ namespace ClassLibrary1
       {
         return;
       }
-      // The dialog suggests the current map name with the extension changed to .m3g, in the same
+      // The dialog suggests the current map name with the extension changed to .agv, in the same
       // folder.
-      saveFileDialog1.FileName = System.IO.Path.GetFileName(System.IO.Path.ChangeExtension(mapFilePath, ".m3g"));
+      saveFileDialog1.FileName = System.IO.Path.GetFileName(System.IO.Path.ChangeExtension(mapFilePath, ".agv"));
       saveFileDialog1.InitialDirectory = System.IO.Path.GetDirectoryName(mapFilePath);
 
       DialogResult result = saveFileDialog1.ShowDialog(this);
       if (result == DialogResult.OK)
       {
-        bool resultsave = oMPMapInfo.SaveToFile(saveFileDialog1.FileName, graf, "", false);
+        bool resultsave = BaseLoader.LoaderByFileName(mapFilePath).SaveMap(oMPMapInfo, saveFileDialog1.FileName, graf, "", false);
       }
     }
 
@@ -1310,9 +1311,9 @@ namespace ClassLibrary1
       }
 
       // настройки 3х мерного отображения
-      if (enabledisable3d < TypeMode3D.Mode2D || enabledisable3d > TypeMode3D.ModeVH)
+      if (enabledisable3d < TypeMode3D.Disable3D || enabledisable3d > TypeMode3D.ModePerspective)
       {
-        enabledisable3d = TypeMode3D.Mode2D;
+        enabledisable3d = TypeMode3D.Disable3D;
       }
 
       // The restored deviation is range-checked so it cannot carry a value outside 0 to 1000 into
@@ -1340,7 +1341,7 @@ namespace ClassLibrary1
       if (onoffmapmatching == true &&
           oMPMapInfo != null)
       {
-        SettingsForMaps settingsformaps = new SettingsForMaps();
+        SettingsVectorMaps settingsformaps = new SettingsVectorMaps();
         settingsformaps.levelOfDetail = oMPMapInfo.MinMpZoom;
         settingsformaps.abortDrawEvent = null;
 
@@ -1362,7 +1363,7 @@ namespace ClassLibrary1
         valPD[1].Longitude = longitude;
         // Whatever the matcher returns, the call reports true once matching is enabled, and the
         // position becomes the possibly moved valPD[1].
-        bool resul = oMPMapInfo.MapMatchingAlgorithmNoFilterCrossing(valPD, devmapm, settingsformaps);
+        string resul = oMPMapInfo.MapMatchingAlgorithmNoFilterCrossing(valPD, devmapm, false, settingsformaps);
         latitude = valPD[1].Latitude;
         longitude = valPD[1].Longitude;
         return true;
@@ -1397,7 +1398,7 @@ namespace ClassLibrary1
       bool value = false;
       try
       {
-        this.oMPMapInfo = MapFileDll.CreateMap(url);
+        this.oMPMapInfo = BaseLoader.LoaderByFileName(url).CreateMap(url, false);
       }
       catch
       {
@@ -1413,8 +1414,8 @@ namespace ClassLibrary1
         }
         // A newly loaded map starts at its most coarse supported level.
         this.levelOfDetail = oMPMapInfo.MinMpZoom;
-        // Priorities are adjusted only for maps loaded from .m3g files.
-        if (System.IO.Path.GetExtension(url) == ".m3g")
+        // Priorities are adjusted only for maps loaded from .agv files.
+        if (System.IO.Path.GetExtension(url) == ".agv")
         {
           bool resulre = oMPMapInfo.ChangePriority();
         }
@@ -1471,12 +1472,12 @@ namespace ClassLibrary1
         double valueMMQ = (oMPMapInfo.MaxLat + oMPMapInfo.MinLat) / 2.0;
         PointDouble	valuePointDouble = new PointDouble();
 
-        SettingsForMaps ssettingsformaps = new SettingsForMaps();
+        SettingsVectorMaps ssettingsformaps = new SettingsVectorMaps();
         ssettingsformaps.DeltaMouseX = 0;
         ssettingsformaps.DeltaMouseY = 0;
-        ssettingsformaps.MeinZoom = meinzoom;
+        ssettingsformaps.Zoom = meinzoom;
 
-        bool rev = oMPMapInfo.PointInMap(valueMMQ, valueMMT, valuePointDouble, ssettingsformaps);
+        bool rev = oMPMapInfo.GeoToScreen(valueMMQ, valueMMT, valuePointDouble, ssettingsformaps);
         // Projects the map centre at zero offset, then offsets it so that it lands in the middle
         // of the control.
         vanillDmx = this.Width / 2 - (int)valuePointDouble.Longitude;
@@ -1498,12 +1499,12 @@ namespace ClassLibrary1
       }
       PointDouble	valuePD = new PointDouble();
 
-      SettingsForMaps ssettingsformaps = new SettingsForMaps();
+      SettingsVectorMaps ssettingsformaps = new SettingsVectorMaps();
       ssettingsformaps.DeltaMouseX = Dmx;
       ssettingsformaps.DeltaMouseY = Dmy;
-      ssettingsformaps.MeinZoom = meinzoom;
+      ssettingsformaps.Zoom = meinzoom;
 
-      bool rde = oMPMapInfo.PointInMap(latitude, longitude, valuePD, ssettingsformaps);
+      bool rde = oMPMapInfo.GeoToScreen(latitude, longitude, valuePD, ssettingsformaps);
       if (valuePD.Longitude < 0 ||
           valuePD.Latitude < 0 ||
           valuePD.Longitude > this.Width ||
@@ -1530,12 +1531,12 @@ namespace ClassLibrary1
 
       PointDouble	settle = new PointDouble();
 
-      SettingsForMaps ssettingsformaps = new SettingsForMaps();
+      SettingsVectorMaps ssettingsformaps = new SettingsVectorMaps();
       ssettingsformaps.DeltaMouseX = 0;
       ssettingsformaps.DeltaMouseY = 0;
-      ssettingsformaps.MeinZoom = meinzoom;
+      ssettingsformaps.Zoom = meinzoom;
 
-      bool rev = oMPMapInfo.PointInMap(latitude, longitude, settle, ssettingsformaps);
+      bool rev = oMPMapInfo.GeoToScreen(latitude, longitude, settle, ssettingsformaps);
       vanillDmx = this.Width / 2 - (int)settle.Longitude;
       vanillDmy = this.Height / 2 - (int)settle.Latitude;
     }
@@ -1563,19 +1564,19 @@ namespace ClassLibrary1
     /// <summary>
     /// Текущий способ проекции
     /// </summary>
-    internal VectorMapProjection GetProjection()
+    internal MapProjection GetProjection()
     {
-      VectorMapProjection method1 = VectorMapProjection.Mercator;
-      bool method = MapFileDll.SetGetTypeProjections(ref method1, false);
+      MapProjection method1 = MapProjection.SphericalProjection;
+      bool method = BaseLoader.SetGetTypeProjections(ref method1, false);
       return method1;
     }
 
     /// <summary>
     /// Смена проекции
     /// </summary>
-    internal bool SetProjection(VectorMapProjection method)
+    internal bool SetProjection(MapProjection method)
     {
-      return MapFileDll.SetGetTypeProjections(ref method, true);
+      return BaseLoader.SetGetTypeProjections(ref method, true);
     }
 
     /// <summary>
@@ -1843,12 +1844,12 @@ namespace ClassLibrary1
       shutdownevent = new System.Threading.ManualResetEvent(false);
       drawmap = true;
 
-      SettingsForMaps ssettingsformaps = new SettingsForMaps();
+      SettingsVectorMaps ssettingsformaps = new SettingsVectorMaps();
       ssettingsformaps.DeltaMouseX = Dmx;
       ssettingsformaps.DeltaMouseY = Dmy;
       ssettingsformaps.typeMode3D = enabledisable3d;
-      ssettingsformaps.InMertrPerSm = inmertrpersm;
-      ssettingsformaps.MeinZoom = meinzoom;
+      ssettingsformaps.MeterPerCentimeter = inmertrpersm;
+      ssettingsformaps.Zoom = meinzoom;
       ssettingsformaps.levelOfDetail = levelOfDetail;
       ssettingsformaps.abortDrawEvent = shutdownevent;
       ssettingsformaps.SetSettingsSelect(settingsselect);
@@ -1922,10 +1923,10 @@ namespace ClassLibrary1
     /// </summary>
     private void ReversKoefficients()
     {
-      SettingsForMaps ssettingsformaps = new SettingsForMaps();
+      SettingsVectorMaps ssettingsformaps = new SettingsVectorMaps();
       ssettingsformaps.DeltaMouseX = 0;
       ssettingsformaps.DeltaMouseY = 0;
-      ssettingsformaps.MeinZoom = meinzoom;
+      ssettingsformaps.Zoom = meinzoom;
       ssettingsformaps.abortDrawEvent = null;
 
       // The distance is measured along the middle latitude, so the factor describes the centre of
@@ -1934,7 +1935,7 @@ namespace ClassLibrary1
 
       PointDouble astartp = new PointDouble();
 
-      bool resultir = oMPMapInfo.PointInMap(akt_latitude, oMPMapInfo.MaxLng, astartp, ssettingsformaps);
+      bool resultir = oMPMapInfo.GeoToScreen(akt_latitude, oMPMapInfo.MaxLng, astartp, ssettingsformaps);
 
       // разница между концом и началом карты
       double temp_rationarc = CalculateDistance(akt_latitude, oMPMapInfo.MinLng,
@@ -1966,7 +1967,7 @@ namespace ClassLibrary1
       }
       Graphics graph = Graphics.FromImage(MyImage);
       graph.Clear(backgroundColor);
-      SettingsForMaps ssettingsmap = param.ssettingsformaps;
+      SettingsVectorMaps ssettingsmap = param.ssettingsformaps;
       bool resulsp = oMPMapInfo.SetParameters(ssettingsmap);
       bool resultsp = oMPMapInfo.DrawMap(MyImage, 0, 0, ssettingsmap);
 
@@ -2010,7 +2011,7 @@ namespace ClassLibrary1
       drawmap = false;
     }
 
-    private void DarryngScale(Graphics grapMap, SettingsForMaps settingsmap, int glosstdetail, int width_graph, int height_graph)
+    private void DarryngScale(Graphics grapMap, SettingsVectorMaps settingsmap, int glosstdetail, int width_graph, int height_graph)
     {
       // уровень детализации
       string resultsdl = string.Format("Детализация {0}-й уровень", settingsmap.levelOfDetail);
@@ -2025,7 +2026,7 @@ namespace ClassLibrary1
       grapMap.DrawString(resultsdl, font, Brushes.Black, width_graph - 5 - size2.Width, height_graph - 5 - size2.Height);
     }
 
-    private void DrawingCheckpoints(Graphics grapMap, SettingsForMaps settingsmap, int width_graph, int height_graph)
+    private void DrawingCheckpoints(Graphics grapMap, SettingsVectorMaps settingsmap, int width_graph, int height_graph)
     {
       if (checkPoints != null && checkPoints.Length > 0)
       {
@@ -2123,7 +2124,7 @@ namespace ClassLibrary1
       }
     }
 
-    private void DrawingSenesAllCheckpoints(Graphics grapMap, SettingsForMaps settingsmap, GroupTrackData[] trackdate, Color colorpenmy, int widthpen, int width_graph, int height_graph)
+    private void DrawingSenesAllCheckpoints(Graphics grapMap, SettingsVectorMaps settingsmap, GroupTrackData[] trackdate, Color colorpenmy, int widthpen, int width_graph, int height_graph)
     {
       if (trackdate != null && trackdate.Length > 0)
       {
@@ -2147,7 +2148,7 @@ namespace ClassLibrary1
                     break;
                   }
                 }
-                bool rem = oMPMapInfo.PointInMap(arrTTD[N_cnt].Lat, arrTTD[N_cnt].Lng, valuePD, settingsmap);
+                bool rem = oMPMapInfo.GeoToScreen(arrTTD[N_cnt].Lat, arrTTD[N_cnt].Lng, valuePD, settingsmap);
                 points[N_cnt] = new System.Drawing.Point((int)valuePD.Longitude, (int)valuePD.Latitude);
               }
               bool resulsd = PredigrendForOneCheckpoint(grapMap, points, colorpenmy, widthpen, width_graph, height_graph);
@@ -2392,7 +2393,7 @@ namespace ClassLibrary1
 
     }
 
-    private void DrawingPoint(Graphics grapMap, SettingsForMaps settingsmap, Maler.PointDouble[] mrpnts)
+    private void DrawingPoint(Graphics grapMap, SettingsVectorMaps settingsmap, PointDouble[] mrpnts)
     {
       if (mrpnts != null)
       {
@@ -2404,13 +2405,13 @@ namespace ClassLibrary1
           }
         }
         System.Drawing.SolidBrush brush = new System.Drawing.SolidBrush(System.Drawing.Color.White);
-        Maler.PointDouble valuePD = new PointDouble();
+        PointDouble valuePD = new PointDouble();
         System.Drawing.Bitmap resx = null, resy = null;
         for (int N_cnt = 0; N_cnt < mrpnts.Length; N_cnt++)
         {
           // The first point gets the start marker and every later point gets the stop marker, each
           // over an 18 px white disc.
-          bool rem = oMPMapInfo.PointInMap(mrpnts[N_cnt], valuePD, settingsmap);
+          bool rem = oMPMapInfo.GeoToScreen(mrpnts[N_cnt], valuePD, settingsmap);
           grapMap.FillEllipse(brush, (int)(valuePD.Longitude - 9), (int)(valuePD.Latitude - 9), 18, 18);
 
           if (N_cnt == 0)
@@ -2446,7 +2447,7 @@ namespace ClassLibrary1
     /// <param name="stringsizeres">Размер строки для печати</param>
     /// <returns>Выбирает место для вывода данных на экран</returns>
     private PointF MapLatLngPointDouble(Shared.CheckPoint latlondouble, System.Drawing.Drawing2D.GraphicsPath graf, 
-                                        System.Drawing.Graphics grapMap, SettingsForMaps settingsmap, System.Drawing.SizeF stringsizeres,
+                                        System.Drawing.Graphics grapMap, SettingsVectorMaps settingsmap, System.Drawing.SizeF stringsizeres,
                                         int width_graph, int height_graph)
     {
       System.Drawing.Pen penmy = new Pen(System.Drawing.Color.Black, 1);
@@ -2460,8 +2461,8 @@ namespace ClassLibrary1
         PointDouble valuePD1 = new PointDouble();
         PointDouble valuePD0 = new PointDouble();
         PointDouble valuePD2 = Placeholder.MapMercator(latlondouble.MassLatLon[0], latlondouble.RadiusMtr, 0);
-        bool resl1 = oMPMapInfo.PointInMap(latlondouble.MassLatLon[0].Latitude, latlondouble.MassLatLon[0].Longitude, valuePD1, settingsmap);
-        bool resl2 = oMPMapInfo.PointInMap(valuePD2, valuePD0, settingsmap);
+        bool resl1 = oMPMapInfo.GeoToScreen(latlondouble.MassLatLon[0].Latitude, latlondouble.MassLatLon[0].Longitude, valuePD1, settingsmap);
+        bool resl2 = oMPMapInfo.GeoToScreen(valuePD2, valuePD0, settingsmap);
         // окружность, то имеет одну точку
         float csizeres = (float)Math.Abs(valuePD0.Latitude - valuePD1.Latitude);
         float centerxres = (float)valuePD1.Longitude - csizeres;
@@ -2506,7 +2507,7 @@ namespace ClassLibrary1
               return strsize;
             }
           }
-          bool resultIPM = oMPMapInfo.PointInMap(latlondouble.MassLatLon[n_cnt].Latitude, latlondouble.MassLatLon[n_cnt].Longitude, valuePD, settingsmap);
+          bool resultIPM = oMPMapInfo.GeoToScreen(latlondouble.MassLatLon[n_cnt].Latitude, latlondouble.MassLatLon[n_cnt].Longitude, valuePD, settingsmap);
           int xres = (int)valuePD.Longitude;
           int yres = (int)valuePD.Latitude;
           if (n_cnt == 0)
@@ -2659,7 +2660,7 @@ namespace ClassLibrary1
     /// </summary>
     private void thread_routingonthemapgetgraf()
     {
-      SettingsForMaps ssettingsformaps = new SettingsForMaps();
+      SettingsVectorMaps ssettingsformaps = new SettingsVectorMaps();
       ssettingsformaps.levelOfDetail = oMPMapInfo.MinMpZoom;
       ssettingsformaps.abortDrawEvent = generateeventnull;
       graf = oMPMapInfo.RoutingOnTheMapGetGraf(ssettingsformaps, speedlengh);
@@ -2780,14 +2781,14 @@ namespace ClassLibrary1
     /// </summary>
     private System.Drawing.Size GetMapSize()
     {
-      SettingsForMaps ssettingsformaps = new SettingsForMaps();
+      SettingsVectorMaps ssettingsformaps = new SettingsVectorMaps();
       ssettingsformaps.DeltaMouseX = 0;
       ssettingsformaps.DeltaMouseY = 0;
-      ssettingsformaps.MeinZoom = meinzoom;
+      ssettingsformaps.Zoom = meinzoom;
       PointDouble valuePD = new PointDouble();
       // The projected pixel position of the MinLat/MaxLng corner, computed with zero offset, is
       // taken as the map's width and height at the current zoom.
-      bool rev = oMPMapInfo.PointInMap(oMPMapInfo.MinLat, oMPMapInfo.MaxLng, valuePD, ssettingsformaps);
+      bool rev = oMPMapInfo.GeoToScreen(oMPMapInfo.MinLat, oMPMapInfo.MaxLng, valuePD, ssettingsformaps);
       return new System.Drawing.Size((int)valuePD.Longitude, (int)valuePD.Latitude);
     }
 

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Reflection;
 
@@ -40,5 +41,21 @@ namespace EmbeddedAssemblies
 
     internal class Placeholder
     {
+        /// <summary>
+        /// The point the given distance in metres away along the bearing (radians), on a sphere of
+        /// the WGS84 major axis; the same maths as VectorMap.BackVincenty.
+        /// </summary>
+        internal static GeoClasses.PointDouble MapMercator(Shared.LatLonDouble center, double distance, double azimuth)
+        {
+            double lat1 = center.Latitude * Math.PI / 180.0;
+            double lon1 = center.Longitude * Math.PI / 180.0;
+            double d = distance / 6378137.0;
+            double lat2 = Math.Asin(Math.Sin(lat1) * Math.Cos(d) + Math.Cos(lat1) * Math.Sin(d) * Math.Cos(azimuth));
+            double lon2 = lon1 + Math.Atan2(Math.Sin(azimuth) * Math.Sin(d) * Math.Cos(lat1), Math.Cos(d) - Math.Sin(lat1) * Math.Sin(lat2));
+            GeoClasses.PointDouble result = new GeoClasses.PointDouble();
+            result.Latitude = lat2 * 180.0 / Math.PI;
+            result.Longitude = lon2 * 180.0 / Math.PI;
+            return result;
+        }
     }
 }
