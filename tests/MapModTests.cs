@@ -3,6 +3,7 @@ using System.Drawing;
 using System.IO;
 using System.Reflection;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows.Forms;
 using ClassLibrary1;
@@ -65,8 +66,8 @@ namespace Tests
         static int CountPixels(Bitmap image, Func<Color, bool> match)
         {
             int count = 0;
-            for (int y = 0; y < image.Height; y += 2)
-                for (int x = 0; x < image.Width; x += 2)
+            for (int y = 0; y < image.Height; y++)
+                for (int x = 0; x < image.Width; x++)
                     if (match(image.GetPixel(x, y)))
                         count++;
             return count;
@@ -77,10 +78,43 @@ namespace Tests
             return Encoding.UTF8.GetString(module.GetSettingsMap());
         }
 
+        double Zoom()
+        {
+            string xml = Settings();
+            int start = xml.IndexOf("<MeinZoom>") + 10;
+            return double.Parse(xml.Substring(start, xml.IndexOf("</MeinZoom>") - start), System.Globalization.CultureInfo.InvariantCulture);
+        }
+
         void BuildGraph()
         {
             control.GetType().GetMethod("BeginRouteCalculation", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, null);
             Until(() => module.TestGraf() && !(bool)Field(control, "buildgraf"));
+        }
+
+        /// <summary>Opens the town map as the shell does and zooms in until the town fills the window.</summary>
+        Bitmap Open()
+        {
+            Assert.True(module.LoadMap(TownMap));
+            module.ChangeMapZoom(50);
+            return Render();
+        }
+
+        /// <summary>Right-click menu of the map, as the user picks an entry by its captions.</summary>
+        void ClickMenu(params string[] captions)
+        {
+            object popup = Field(control, "popupMenu1");
+            ((DevExpress.XtraBars.PopupMenu)popup).ShowPopup(control.PointToScreen(new System.Drawing.Point(10, 10)));
+            ToolStripItemCollection items = ((ContextMenuStrip)Field(popup, "menu")).Items;
+            ToolStripItem entry = null;
+            foreach (string caption in captions)
+            {
+                foreach (ToolStripItem item in items)
+                    if (item.Text == caption)
+                        entry = item;
+                if (entry is ToolStripMenuItem)
+                    items = ((ToolStripMenuItem)entry).DropDownItems;
+            }
+            entry.PerformClick();
         }
 
         static LatLonDouble Point(double lat, double lng)
@@ -93,40 +127,36 @@ namespace Tests
         [Fact]
         public void LoadMapDrawsTheMap()
         {
-            Assert.True(module.LoadMap(TownMap));
+            Bitmap image = Open();
             Assert.Equal(TownMap, module.GetFullMapPath());
-            Bitmap image = Render();
             Color back = Color.FromArgb(128, 128, 128);
-            Assert.True(CountPixels(image, c => c.ToArgb() != back.ToArgb()) > image.Width * image.Height / 8);
+            Assert.True(CountPixels(image, c => c.ToArgb() != back.ToArgb()) > image.Width * image.Height / 2);
         }
 
         [Fact]
         public void TracksAndCheckPointsAreDrawnOverTheMap()
         {
-            module.LoadMap(TownMap);
-            Bitmap before = Render();
-            int red = CountPixels(before, c => c.R > 240 && c.G < 20 && c.B < 20);
-            // A track across the middle of the screen and a blue circular zone at its centre.
-            LatLonDouble a = ScreenToGeo(100, 240), b = ScreenToGeo(540, 240), m = ScreenToGeo(320, 240);
+            Bitmap before = Open();
+            int red = CountPixels(before, c => c.R > 200 && c.G < 60 && c.B < 60);
+            // A track across the middle of the screen and a small blue circular zone below it.
+            LatLonDouble a = ScreenToGeo(100, 240), b = ScreenToGeo(540, 240), m = ScreenToGeo(320, 400);
             GroupTrackData track = new GroupTrackData();
             track.Checked = true;
             track.ArrayTrack = new[] { new TheTrackData(a.Latitude, a.Longitude), new TheTrackData(b.Latitude, b.Longitude) };
             module.LoadTrackArray(new[] { track });
             GroupCheckPoint zone = new GroupCheckPoint(1, 0, "zone", Color.FromArgb(255, 0, 0, 255));
-            zone.ExternalPoint[0] = new CheckPoint(1, 200);
+            zone.ExternalPoint[0] = new CheckPoint(1, 30);
             zone.ExternalPoint[0].MassLatLon[0] = m;
             module.LoadChpArray(new[] { zone });
             Bitmap after = Render();
-            Assert.True(CountPixels(after, c => c.R > 240 && c.G < 20 && c.B < 20) > red + 50);
-            Assert.True(CountPixels(after, c => c.B > 240 && c.R < 20 && c.G < 20) > 20);
+            Assert.True(CountPixels(after, c => c.R > 200 && c.G < 60 && c.B < 60) > red + 50);
+            Assert.True(CountPixels(after, c => c.B > 200 && c.R < 60 && c.G < 60) > 20);
         }
 
         [Fact]
         public void SettingsRoundTripBetweenModules()
         {
-            module.LoadMap(TownMap);
-            module.ChangeMapZoom(1);
-            Render();
+            Open();
             byte[] saved = module.GetSettingsMap();
             WindowMapMod other = new VectorMapMod();
             other.GetUserControl();
@@ -137,25 +167,75 @@ namespace Tests
         }
 
         [Fact]
-        public void ZoomChangesScaleAndDrawTrackCentresThePosition()
+        public void ChangeMapZoomScalesAboutTheCentre()
         {
-            module.LoadMap(TownMap);
-            Render();
+            Open();
+            LatLonDouble before = ScreenToGeo(320, 240);
             module.ChangeMapZoom(1);
-            Assert.Contains("<MeinZoom>0.011", Settings());
-            LatLonDouble corner = ScreenToGeo(60, 60);
-            module.DrawMap(new TheTrackData(corner.Latitude, corner.Longitude, DateTime.Now, 30, 90));
+            Render();
+            Assert.Equal(0.01 * Math.Pow(1.1, 51), Zoom(), 9);
+            LatLonDouble after = ScreenToGeo(320, 240);
+            Assert.InRange(after.Latitude - before.Latitude, -5e-5, 5e-5);
+            Assert.InRange(after.Longitude - before.Longitude, -5e-5, 5e-5);
+        }
+
+        [Fact]
+        public void DrawTrackCentresThePositionSnappedToTheRoad()
+        {
+            Open();
+            LatLonDouble free = ScreenToGeo(220, 180);
+            module.DrawMap(new TheTrackData(free.Latitude, free.Longitude, DateTime.Now, 30, 90));
             Render();
             LatLonDouble centre = ScreenToGeo(320, 240);
-            Assert.InRange(centre.Latitude, corner.Latitude - 1e-4, corner.Latitude + 1e-4);
-            Assert.InRange(centre.Longitude, corner.Longitude - 1e-4, corner.Longitude + 1e-4);
+            Assert.InRange(centre.Latitude - free.Latitude, -5e-5, 5e-5);
+            Assert.InRange(centre.Longitude - free.Longitude, -5e-5, 5e-5);
+            // With map matching on, a fix 20 m north of Main Street (latitude 55.7550) lands on it.
+            string xml = Settings().Replace("<onoffmapmatching>false", "<onoffmapmatching>true");
+            module.SetSettingsMap(Encoding.UTF8.GetBytes(Regex.Replace(xml, "<devmapm>.*</devmapm>", "<devmapm>50</devmapm>")));
+            module.DrawMap(new TheTrackData(55.7552, 37.6060, DateTime.Now, 30, 90));
+            Render();
+            Assert.InRange(ScreenToGeo(320, 240).Latitude, 55.75495, 55.75505);
+        }
+
+        [Fact]
+        public void DetailLevelAnd3DMenusChangeThePicture()
+        {
+            Open();
+            // The Town Hall block in the middle of the window.
+            module.DrawMap(new TheTrackData(55.7525, 37.6120));
+            Bitmap flat = new Bitmap(Render());
+            ClickMenu("Режим 3D", "Полный 3D (ГВ)");
+            Assert.Contains("<EnableDisable3D>ModeIsometry</EnableDisable3D>", Settings());
+            Bitmap raised = new Bitmap(Render());
+            ClickMenu("Формат информации", "Месяц (1-12)");
+            Assert.Contains("<UrovenDetail>1</UrovenDetail>", Settings());
+            Bitmap coarse = new Bitmap(Render());
+            // The automatic level is -1 and survives a settings round trip.
+            ClickMenu("Формат информации", "Расстояние (0, 123)");
+            byte[] auto = module.GetSettingsMap();
+            Assert.Contains("<UrovenDetail>-1</UrovenDetail>", Encoding.UTF8.GetString(auto));
+            module.SetSettingsMap(auto);
+            Assert.Equal(auto, module.GetSettingsMap());
+            Bitmap automatic = Render();
+            Assert.True(Differences(flat, raised) > 100);
+            Assert.True(Differences(raised, coarse) > 1000);
+            Assert.True(Differences(coarse, automatic) > 1000);
+        }
+
+        static int Differences(Bitmap x, Bitmap y)
+        {
+            int count = 0;
+            for (int j = 0; j < x.Height; j++)
+                for (int i = 0; i < x.Width; i++)
+                    if (x.GetPixel(i, j) != y.GetPixel(i, j))
+                        count++;
+            return count;
         }
 
         [Fact]
         public void RouteBetweenPointsAndThroughPoints()
         {
-            module.LoadMap(TownMap);
-            Render();
+            Open();
             BuildGraph();
             LatLonDouble a = ScreenToGeo(200, 160), b = ScreenToGeo(440, 320), c = ScreenToGeo(440, 160);
             LatLonDouble[] route = module.GetDrivingDirections(a.Latitude, a.Longitude, b.Latitude, b.Longitude);
@@ -188,8 +268,8 @@ namespace Tests
         {
             module.LoadMap(TownMap);
             string xml = Settings();
-            xml = System.Text.RegularExpressions.Regex.Replace(xml, "<UrovenDetail>.*</UrovenDetail>", "<UrovenDetail>42</UrovenDetail>");
-            xml = System.Text.RegularExpressions.Regex.Replace(xml, "<devmapm>.*</devmapm>", "<devmapm>5000</devmapm>");
+            xml = Regex.Replace(xml, "<UrovenDetail>.*</UrovenDetail>", "<UrovenDetail>42</UrovenDetail>");
+            xml = Regex.Replace(xml, "<devmapm>.*</devmapm>", "<devmapm>5000</devmapm>");
             module.SetSettingsMap(Encoding.UTF8.GetBytes(xml));
             Assert.Contains("<UrovenDetail>0</UrovenDetail>", Settings());
             Assert.Contains("<devmapm>10</devmapm>", Settings());
@@ -202,8 +282,8 @@ namespace Tests
             for (int i = 0; i < 10; i++)
                 module.ChangeMapZoom(5);
             string xml = Settings();
-            xml = System.Text.RegularExpressions.Regex.Replace(xml, "<DeltaMouseX>.*</DeltaMouseX>", "<DeltaMouseX>100000</DeltaMouseX>");
-            xml = System.Text.RegularExpressions.Regex.Replace(xml, "<DeltaMouseY>.*</DeltaMouseY>", "<DeltaMouseY>-100000000</DeltaMouseY>");
+            xml = Regex.Replace(xml, "<DeltaMouseX>.*</DeltaMouseX>", "<DeltaMouseX>100000</DeltaMouseX>");
+            xml = Regex.Replace(xml, "<DeltaMouseY>.*</DeltaMouseY>", "<DeltaMouseY>-100000000</DeltaMouseY>");
             module.SetSettingsMap(Encoding.UTF8.GetBytes(xml));
             Render();
             xml = Settings();
@@ -211,7 +291,7 @@ namespace Tests
             Assert.DoesNotContain("<DeltaMouseY>-100000000</DeltaMouseY>", xml);
             for (int i = 0; i < 200; i++)
                 module.ChangeMapZoom(-1);
-            Assert.Contains("<MeinZoom>5E-05</MeinZoom>", Settings());
+            Assert.Equal(5e-05, Zoom());
         }
 
         [Fact]
