@@ -1,9 +1,10 @@
 #!/usr/bin/env python3
 """Device stand-in, not part of the program: plays the vehicle terminal on a serial line.
-Sends one $GPRMC fix a second (status A, speed in knots, course) from a track file of "lat lon" lines,
-looping; sends $AGSMS,type_part_total_body messages from a file of "<second> <text>" lines (seconds after the
-program first writes, i.e. sends its check request on opening the port) and from stdin; prints what the program
-writes. It does not answer the device check.
+Sends one $GPRMC fix a second (status A, speed in knots, course) from a track file, looping (the first two
+numbers of each line are lat and lon: "lat lon" lines or the program's .ttn/.ttm files; '#' lines skipped);
+sends $AGSMS,type_part_total_body messages from a file of "<second> <text>" lines (seconds after the program
+first writes, i.e. sends its check request on opening the port) and from stdin; prints what the program writes.
+It does not answer the device check.
 Usage: feeder.py <port link, e.g. /dev/ttyUSB9> <track> [messages]"""
 import math, os, select, signal, sys, time, tty
 
@@ -36,6 +37,8 @@ def leg(a, b):
 
 def numbers(line):
 	values = []
+	if line.startswith('#'):
+		return values
 	for token in line.replace(';', ' ').replace(',', ' ').split():
 		try:
 			values.append(float(token))
@@ -45,7 +48,7 @@ def numbers(line):
 
 
 def main():
-	link, track = sys.argv[1], [p[:2] for p in map(numbers, open(sys.argv[2])) if len(p) >= 2]
+	link, track = sys.argv[1], [p[:2] for p in map(numbers, open(sys.argv[2], encoding='utf-8')) if len(p) >= 2]
 	messages = []
 	if len(sys.argv) > 3:
 		for line in open(sys.argv[3], encoding='utf-8'):
