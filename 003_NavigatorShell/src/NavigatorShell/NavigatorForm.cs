@@ -840,7 +840,7 @@ namespace NavigatorShell
 					{
 						// A part number at or below the last one seen for this type is treated as
 						// a repeat and ignored.
-						if (lastMessage._PartNumber >= message._PartNumber && lastMessage._mtype == message._mtype)
+						if (lastMessage._PartsTotal != 0 && lastMessage._PartNumber >= message._PartNumber && lastMessage._mtype == message._mtype)
 							return result;
 					}
 					else if (pending != null && pending._PartNumber >= message._PartNumber && pending._mtype == message._mtype)
