@@ -438,11 +438,13 @@ namespace NavigatorShell
 			{
 				stateLabel.Caption = EmbeddedDataLoader.bw(4807);
 				// With a 3000 ms interval, the fourth failing tick in a row, about 12 s, closes
-				// the form. Close returns without restarting the timer.
+				// the form. The timer restarts only if the form is still there.
 				if (failedChecks > 2)
 				{
 					MessageBox.Show(this, EmbeddedDataLoader.bw(4850), EmbeddedDataLoader.bw(4963), MessageBoxButtons.OK, MessageBoxIcon.Hand);
 					Close();
+					// Mono ignores Close while a modal dialog disables the form: the next tick tries again.
+					stateTimer.Enabled = !IsDisposed;
 					return;
 				}
 				failedChecks++;
