@@ -1,0 +1,188 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Text;
+using System.Windows.Forms;
+using System.Xml.Serialization;
+using DevExpress.XtraBars;
+using GpsPars;
+using NavigatorShell;
+using Shared;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The device line as the program joins it: NavigatorForm's GPSHandler reads a pseudo-terminal whose
+    /// other end the test plays as the device. Mono opens a pty as a serial port only with
+    /// stubs/device/tiocm_preload.so preloaded, which tests/run.sh does.
+    /// </summary>
+    public class DeviceTests : IDisposable
+    {
+        private readonly NavigatorForm form = new NavigatorForm();
+        private readonly Line line = new Line();
+        private readonly string dataDirectory = Path.Combine(Path.GetTempPath(), "devicetests-" + Guid.NewGuid().ToString("N"));
+
+        public DeviceTests()
+        {
+            Directory.CreateDirectory(dataDirectory);
+            Set("dataDirectory", dataDirectory);
+            IntPtr handle = form.Handle;
+            Get<GPSHandler>("gps").Start(line.Port, 115200);
+        }
+
+        public void Dispose()
+        {
+            Get<GPSHandler>("gps").Dispose();
+            form.Dispose();
+            line.Dispose();
+            Directory.Delete(dataDirectory, true);
+        }
+
+        [Fact]
+        public void FixFromTheLineIsRecordedAndOfferedAsCurrentPosition()
+        {
+            Get<BarCheckItem>("recordTrackItem").Checked = true;
+            line.Send("GPRMC,101500.00,A,5545.0720,N,03737.1040,E,10.0,90.0,010524,,,A");
+            List<TheTrackData> track = Get<List<TheTrackData>>("recordedTrack");
+            Assert.True(WaitFor(() => track.Count == 1));
+            Assert.Equal(new[] { 55.7512, 37.6184, 18.52 }, new[] { track[0].Lat, track[0].Lng, track[0].Speed }.Select(v => Math.Round(v, 6)));
+            Assert.Equal(new DateTime(2024, 5, 1, 10, 15, 0), track[0].datatime);
+            // The route dialog's current-position option is offered from this copy.
+            Assert.Equal(55.7512, form.GetCurrentTrack().Lat, 6);
+        }
+
+        [Fact]
+        public void MessageFromTheLineIsStoredOnceAndEachCopyAcknowledged()
+        {
+            line.Send("AGSMS,0_1_0_Проверка связи");
+            line.Send("AGSMS,0_1_0_Проверка связи");
+            Assert.True(WaitFor(() => line.Received() == "50305030"));
+            Assert.Equal(new[] { "Проверка связи" }, StoredMessages().Select(m => m._AgMessage));
+        }
+
+        [Fact]
+        public void TwoPartMessageAfterASingleOneIsJoinedAndStored()
+        {
+            line.Send("AGSMS,0_1_0_Проверка связи");
+            Assert.True(WaitFor(() => StoredMessages().Length == 1));
+            // Every stored message takes one file name while the name pattern is a hidden string.
+            File.Delete(Directory.GetFiles(dataDirectory).Single());
+            line.Send("AGSMS,0_1_2_Груз принят. ");
+            line.Send("AGSMS,0_2_2_Выезд в 10:00");
+            Assert.True(WaitFor(() => StoredMessages().Length == 1 && Directory.GetFiles(dataDirectory).Length == 1));
+            Assert.Equal("Груз принят. Выезд в 10:00", StoredMessages().Single()._AgMessage);
+        }
+
+        [Fact]
+        public void FailedDeviceCheckClosesTheProgramOnceNoDialogHoldsIt()
+        {
+            Set("failedChecks", 3);
+            Timer closer = new Timer { Interval = 100 };
+            closer.Tick += delegate
+            {
+                foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f != form).ToArray())
+                    box.Close();
+            };
+            closer.Start();
+            // An open modal dialog disables its owner, and Mono ignores Close on a disabled form.
+            form.Enabled = false;
+            typeof(NavigatorForm).GetMethod("StateTimerTick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { null, EventArgs.Empty });
+            Assert.False(form.IsDisposed);
+            Assert.True(Get<Timer>("stateTimer").Enabled);
+            form.Enabled = true;
+            typeof(NavigatorForm).GetMethod("StateTimerTick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { null, EventArgs.Empty });
+            closer.Stop();
+            Assert.True(form.IsDisposed);
+        }
+
+        private AgMessageClass[] StoredMessages()
+        {
+            XmlSerializer serializer = new XmlSerializer(typeof(AgMessageClass));
+            List<AgMessageClass> messages = new List<AgMessageClass>();
+            foreach (string file in Directory.GetFiles(dataDirectory))
+            {
+                using (FileStream input = File.OpenRead(file))
+                    messages.Add((AgMessageClass)serializer.Deserialize(input));
+            }
+            return messages.Where(m => m._PartsTotal == 0).ToArray();
+        }
+
+        private static bool WaitFor(Func<bool> done)
+        {
+            DateTime until = DateTime.Now.AddSeconds(5);
+            while (!done())
+            {
+                if (DateTime.Now > until)
+                    return false;
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(10);
+            }
+            return true;
+        }
+
+        private T Get<T>(string field)
+        {
+            return (T)typeof(NavigatorForm).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+        }
+
+        private void Set(string field, object value)
+        {
+            typeof(NavigatorForm).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(form, value);
+        }
+
+        /// <summary>A pseudo-terminal: the program opens Port, the test is the device on the other side.</summary>
+        private sealed class Line : IDisposable
+        {
+            [DllImport("libc")] private static extern int posix_openpt(int flags);
+            [DllImport("libc")] private static extern int grantpt(int fd);
+            [DllImport("libc")] private static extern int unlockpt(int fd);
+            [DllImport("libc")] private static extern IntPtr ptsname(int fd);
+            [DllImport("libc")] private static extern int fcntl(int fd, int command, int value);
+            [DllImport("libc")] private static extern IntPtr write(int fd, byte[] data, IntPtr count);
+            [DllImport("libc")] private static extern IntPtr read(int fd, byte[] data, IntPtr count);
+            [DllImport("libc")] private static extern int close(int fd);
+
+            private static readonly Encoding Cp1251 = Encoding.GetEncoding(1251);
+            private readonly int master = posix_openpt(0x102); // O_RDWR | O_NOCTTY
+            private readonly StringBuilder received = new StringBuilder();
+            internal readonly string Port;
+
+            internal Line()
+            {
+                grantpt(master);
+                unlockpt(master);
+                fcntl(master, 4, 0x800); // F_SETFL O_NONBLOCK: Received reads what is there
+                Port = Marshal.PtrToStringAnsi(ptsname(master));
+            }
+
+            /// <summary>Sends "$body*hh", hh the XOR of the body's bytes.</summary>
+            internal void Send(string body)
+            {
+                byte sum = 0;
+                foreach (byte b in Cp1251.GetBytes(body))
+                    sum ^= b;
+                byte[] sentence = Cp1251.GetBytes("$" + body + "*" + sum.ToString("X2") + "\r\n");
+                write(master, sentence, (IntPtr)sentence.Length);
+            }
+
+            /// <summary>All the program has written so far.</summary>
+            internal string Received()
+            {
+                byte[] buffer = new byte[4096];
+                int count;
+                while ((count = (int)read(master, buffer, (IntPtr)buffer.Length)) > 0)
+                    received.Append(Cp1251.GetString(buffer, 0, count));
+                return received.ToString();
+            }
+
+            public void Dispose()
+            {
+                close(master);
+            }
+        }
+    }
+}
