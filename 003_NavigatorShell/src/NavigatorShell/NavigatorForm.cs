@@ -438,11 +438,13 @@ namespace NavigatorShell
 			{
 				stateLabel.Caption = EmbeddedDataLoader.bw(4807);
 				// With a 3000 ms interval, the fourth failing tick in a row, about 12 s, closes
-				// the form. Close returns without restarting the timer.
+				// the form. The timer restarts only if the form is still there.
 				if (failedChecks > 2)
 				{
 					MessageBox.Show(this, EmbeddedDataLoader.bw(4850), EmbeddedDataLoader.bw(4963), MessageBoxButtons.OK, MessageBoxIcon.Hand);
 					Close();
+					// Mono ignores Close while a modal dialog disables the form: the next tick tries again.
+					stateTimer.Enabled = !IsDisposed;
 					return;
 				}
 				failedChecks++;
@@ -840,7 +842,7 @@ namespace NavigatorShell
 					{
 						// A part number at or below the last one seen for this type is treated as
 						// a repeat and ignored.
-						if (lastMessage._PartNumber >= message._PartNumber && lastMessage._mtype == message._mtype)
+						if (lastMessage._PartsTotal != 0 && lastMessage._PartNumber >= message._PartNumber && lastMessage._mtype == message._mtype)
 							return result;
 					}
 					else if (pending != null && pending._PartNumber >= message._PartNumber && pending._mtype == message._mtype)
