@@ -165,14 +165,17 @@ namespace Tests
         [Fact]
         public void DeviceCheckFailsWithoutTheDeviceSecret()
         {
-            NavigatorForm form = new NavigatorForm();
-            for (int tick = 1; tick <= 3; tick++)
+            // Disposed at the end: its timer, restarted by each tick, would show the closing box in a later test.
+            using (NavigatorForm form = new NavigatorForm())
             {
-                // Even a flagged reply does not pass: the key check refuses.
-                Set(form, "sessionValid", true);
-                Call(form, "StateTimerTick", null, EventArgs.Empty);
-                Assert.Equal("4807", Get<BarStaticItem>(form, "stateLabel").Caption);
-                Assert.Equal(tick, Get<int>(form, "failedChecks"));
+                for (int tick = 1; tick <= 3; tick++)
+                {
+                    // Even a flagged reply does not pass: the key check refuses.
+                    Set(form, "sessionValid", true);
+                    Call(form, "StateTimerTick", null, EventArgs.Empty);
+                    Assert.Equal("4807", Get<BarStaticItem>(form, "stateLabel").Caption);
+                    Assert.Equal(tick, Get<int>(form, "failedChecks"));
+                }
             }
             uint[] key = new uint[8];
             Assert.False(new CryptoSession().jp("00112233445566778899AABBCCDDEEFF", key));

@@ -9,7 +9,7 @@ preload="$PWD/stubs/device/tiocm_preload.so"
 [ -f "$preload" ] || gcc -shared -fPIC -o "$preload" stubs/device/tiocm_preload.c -ldl
 rm -f tests/bin/results.xml
 set +e
-(cd tests/bin && LD_PRELOAD="$preload" MONO_IOMAP=all xvfb-run -a -s "-screen 0 1280x1024x24" mono "$runner" Tests.dll -parallel none -noshadow -xml results.xml "$@")
+(cd tests/bin && LD_PRELOAD="$preload" MONO_IOMAP=all timeout 900 xvfb-run -a -s "-screen 0 1280x1024x24" mono "$runner" Tests.dll -parallel none -noshadow -xml results.xml "$@")
 set -e
 [ -f tests/bin/results.xml ] || { echo "0 passed, 0 failed"; exit 1; }
 python3 - tests/bin/results.xml <<'PY'
