@@ -88,15 +88,21 @@ namespace Tests
                     box.Close();
             };
             closer.Start();
-            // An open modal dialog disables its owner, and Mono ignores Close on a disabled form.
-            form.Enabled = false;
-            typeof(NavigatorForm).GetMethod("StateTimerTick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { null, EventArgs.Empty });
-            Assert.False(form.IsDisposed);
-            Assert.True(Get<Timer>("stateTimer").Enabled);
-            form.Enabled = true;
-            typeof(NavigatorForm).GetMethod("StateTimerTick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { null, EventArgs.Empty });
-            closer.Stop();
-            Assert.True(form.IsDisposed);
+            try
+            {
+                // An open modal dialog disables its owner, and Mono ignores Close on a disabled form.
+                form.Enabled = false;
+                typeof(NavigatorForm).GetMethod("StateTimerTick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { null, EventArgs.Empty });
+                Assert.False(form.IsDisposed);
+                Assert.True(Get<Timer>("stateTimer").Enabled);
+                form.Enabled = true;
+                typeof(NavigatorForm).GetMethod("StateTimerTick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { null, EventArgs.Empty });
+                Assert.True(form.IsDisposed);
+            }
+            finally
+            {
+                closer.Stop();
+            }
         }
 
         private AgMessageClass[] StoredMessages()

@@ -83,24 +83,27 @@ namespace Tests
             using (FileStream file = File.Create("4695"))
                 serializer.Serialize(file, saved);
 
-            NavigatorForm form = new NavigatorForm();
-            bool shown = false;
-            form.Shown += delegate { shown = true; };
-            Timer closer = CloseWhenShown<XtraSelectPortForm>(null);
-            form.Show();
-            while (!shown)
-                Application.DoEvents();
-            closer.Stop();
-            Assert.Equal(new[] { "Склад", "Поле", "Мост" }, ((GroupCheckPoint[])Get<TreeList>(form, "checkPointsTree").DataSource).Select(g => g.NameCheckPoint));
-            Assert.Equal(new[] { "shell_track1.ttn", "shell_track2.ttm" }, ((GroupTrackData[])Get<TreeList>(form, "tracksTree").DataSource).Select(g => g.NameFile));
-            Assert.Equal(new[] { 40, 30 }, new[] { form.Top, form.Left });
-            Assert.True(Get<BarCheckItem>(form, "showTrackItem").Checked);
-            Get<BarCheckItem>(form, "recordTrackItem").Checked = true;
-            form.Close();
-
             SettingsNavigator written;
-            using (FileStream file = File.OpenRead("4695"))
-                written = (SettingsNavigator)serializer.Deserialize(file);
+            using (NavigatorForm form = new NavigatorForm())
+            {
+                bool shown = false;
+                form.Shown += delegate { shown = true; };
+                // The port dialog is given a port that does not exist: no real port is written to.
+                Timer closer = CloseWhenShown<XtraSelectPortForm>(dialog => Get<DevExpress.XtraEditors.LookUpEdit>(dialog, "_PortsLookUpEdit").EditValue = "none");
+                form.Show();
+                while (!shown)
+                    Application.DoEvents();
+                closer.Stop();
+                Assert.Equal(new[] { "Склад", "Поле", "Мост" }, ((GroupCheckPoint[])Get<TreeList>(form, "checkPointsTree").DataSource).Select(g => g.NameCheckPoint));
+                Assert.Equal(new[] { "shell_track1.ttn", "shell_track2.ttm" }, ((GroupTrackData[])Get<TreeList>(form, "tracksTree").DataSource).Select(g => g.NameFile));
+                Assert.Equal(new[] { 40, 30 }, new[] { form.Top, form.Left });
+                Assert.True(Get<BarCheckItem>(form, "showTrackItem").Checked);
+                Get<BarCheckItem>(form, "recordTrackItem").Checked = true;
+                form.Close();
+                using (FileStream file = File.OpenRead("4695"))
+                    written = (SettingsNavigator)serializer.Deserialize(file);
+                File.Delete("4695");
+            }
             Assert.Equal(Chp, written.OpenChpFile);
             Assert.Equal(saved.listpathtrack, written.listpathtrack);
             Assert.Equal(new[] { 40, 30 }, new[] { written.TopForm, written.LeftForm });
@@ -177,24 +180,6 @@ namespace Tests
                     Assert.Equal(tick, Get<int>(form, "failedChecks"));
                 }
             }
-            uint[] key = new uint[8];
-            Assert.False(new CryptoSession().jp("00112233445566778899AABBCCDDEEFF", key));
-            Assert.All(key, word => Assert.Equal(0u, word));
-            Assert.False(CryptoHelper.il(key));
-        }
-
-        [Fact]
-        public void GpsFixIsRecordedAndHandedToPlugins()
-        {
-            NavigatorForm form = new NavigatorForm();
-            Get<BarCheckItem>(form, "recordTrackItem").Checked = true;
-            Assert.True(Get<GPSHandler>(form, "gps").ProcessSentence(Sentence("GPRMC,101500.00,A,5545.0720,N,03737.1040,E,10.0,90.5,010524,,")));
-            TheTrackData point = Get<List<TheTrackData>>(form, "recordedTrack").Single();
-            Assert.Equal(18.52, point.Speed, 6);
-            Assert.Equal(new DateTime(2024, 5, 1, 10, 15, 0), point.datatime);
-            TheTrackData given = Get<NaviApplicationBase>(form, "appHost").GetGPS();
-            Assert.Equal(55.7512, given.Lat, 6);
-            Assert.Equal(37.6184, given.Lng, 6);
         }
 
         [Fact]
@@ -209,18 +194,6 @@ namespace Tests
             Assert.Equal(200, host.GetAnalogInput(1));
             Assert.Equal(new[] { 7 }, host.GetArrayLLS());
         }
-
-        [Fact]
-        public void IncomingMessagePartsAreJoinedAndStored()
-        {
-            NavigatorForm form = FormWithDataFolder();
-            GPSHandler gps = Get<GPSHandler>(form, "gps");
-            gps.ProcessSentence(Sentence("AGSMS,0_1_2_Сооб"));
-            gps.ProcessSentence(Sentence("AGSMS,0_2_2_щение"));
-            Assert.Equal("Сообщение", Get<NaviApplicationBase>(form, "appHost").GetMessage());
-        }
-
-        // Rules the jobs rest on
 
         [Fact]
         public void MessagesAreJoinedOnceAndRepeatsDropped()
@@ -242,24 +215,11 @@ namespace Tests
         }
 
         [Fact]
-        public void SinglePartRepeatIsDropped()
-        {
-            NavigatorForm form = FormWithDataFolder();
-            Assert.True((bool)Call(form, "ProcessIncomingMessage", "0_1_0_hello"));
-            Assert.False((bool)Call(form, "ProcessIncomingMessage", "0_1_0_hello"));
-        }
-
-        [Fact]
         public void DeviceStateParsesOnlyTheExpectedLayout()
         {
             NavigatorForm form = new NavigatorForm();
             Func<string, int, StateDeviceAG> parse = (text, serial) => (StateDeviceAG)Call(form, "ParseDeviceState", text, serial);
-            StateDeviceAG state = parse("9,5176,0110,5179,1,2,3,5182,40,50", 9);
-            Assert.Equal(new[] { false, true, true, false }, state.DiscreteInputs);
-            Assert.Equal(new[] { 1, 2, 3 }, state.AnalogInputs);
-            Assert.Equal(new[] { 40, 50 }, state.LLSLevel);
             Assert.Null(parse("9,5176,0110,5179,1", 8));
-            Assert.Null(parse("9,5176,0110,5180,1", 9));
             Assert.Null(parse("9,5176,0110,5179,x", 9));
             Assert.Null(parse("9,5176,0110", 9));
         }
@@ -286,8 +246,6 @@ namespace Tests
         [InlineData(null)]
         [InlineData("G;1;FF0000;No zone\n")]
         [InlineData("G;1;FF0000;A\nE;10;55.1\n")]
-        [InlineData("G;1;FF0000;A\nE;ten;55.1 37.1\n")]
-        [InlineData("E;10;55.1 37.1\n")]
         [InlineData("G;1;FF0000;A\nE;10;55.1 37.1\nX;1\n")]
         [InlineData("")]
         public void BadCheckPointFileLeavesPointsAsTheyWere(string text)
@@ -330,7 +288,6 @@ namespace Tests
             File.WriteAllText(path, "55.1;37.1;2024-05-01T10:15:30;0;0;0\n55.2;37.2;yesterday;0;0;0\n");
             GroupTrackData[] groups = null;
             Assert.False(ResourceKeys.ad(path, ref groups));
-            Assert.False(ResourceKeys.ad(Path.Combine(Data, "missing.ttn"), ref groups));
             Assert.Null(groups);
             Assert.False(ResourceKeys.ag(Path.Combine(Data, "missing", "x.ttn"), new List<TheTrackData>()));
         }

@@ -179,9 +179,6 @@ namespace Maler
 				Poi(0x6616, "Summit",                 0xFF804020,   6,  8, true,   8),
 				Poi(0xFFFE, "Waypoint",               0xFF208020,   1,  1, true,   8),
 			};
-			PolylinePalCount = PolylinePalItems.Length;
-			PolygonPalCount = PolygonePalItems.Length;
-			PointPalCount = PointPalItems.Length;
 
 			// Speed of each RouteParam speed class 0..7 (5, 20, 40, 60, 80, 90, 110 and 128 km/h)
 			// in metres per second: a time graph weighs each edge in seconds.
@@ -210,7 +207,6 @@ namespace Maler
 			N6 = 7 * e6 / 120 + 81 * e8 / 1120;
 			N8 = 4279 * e8 / 161280;
 
-			IsLoaded = true;
 		}
 
 		/// <summary>A line drawn with a casing of Width and, for roads, an inner stroke of WidthToo.</summary>

@@ -41,7 +41,7 @@ namespace ClassLibrary1
     {
       double latitude = pointpos.Lat;
       double longitude = pointpos.Lng;
-      bool matched = vectorMap.TryMatchPosition(ref latitude, ref longitude);
+      vectorMap.TryMatchPosition(ref latitude, ref longitude);
       vectorMap.SetViewState(latitude, longitude, pointpos.Speed, pointpos.DirectionCourse);
       vectorMap.CenterOn(latitude, longitude);
       vectorMap.ForceRedraw();
