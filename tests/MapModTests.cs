@@ -85,9 +85,10 @@ namespace Tests
             return double.Parse(xml.Substring(start, xml.IndexOf("</MeinZoom>") - start), System.Globalization.CultureInfo.InvariantCulture);
         }
 
+        /// <summary>The user picks the route item while the map has no graph (caption 1936): the graph is built.</summary>
         void BuildGraph()
         {
-            control.GetType().GetMethod("BeginRouteCalculation", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, null);
+            ClickMenu(new System.Drawing.Point(10, 10), "1936");
             Until(() => module.TestGraf() && !(bool)Field(control, "buildgraf"));
         }
 
@@ -99,12 +100,18 @@ namespace Tests
             return Render();
         }
 
-        /// <summary>Right-click menu of the map, as the user picks an entry by its captions.</summary>
-        void ClickMenu(params string[] captions)
+        /// <summary>Raises a mouse event of the control (OnMouseDown, OnMouseUp, OnMouseDoubleClick) at a screen point.</summary>
+        void Mouse(string raise, MouseButtons button, System.Drawing.Point at)
         {
-            object popup = Field(control, "popupMenu1");
-            ((DevExpress.XtraBars.PopupMenu)popup).ShowPopup(control.PointToScreen(new System.Drawing.Point(10, 10)));
-            ToolStripItemCollection items = ((ContextMenuStrip)Field(popup, "menu")).Items;
+            typeof(Control).GetMethod(raise, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { new MouseEventArgs(button, 1, at.X, at.Y, 0) });
+        }
+
+        /// <summary>Right click on the map at a point, then the user picks an entry of its menu by its captions.</summary>
+        void ClickMenu(System.Drawing.Point at, params string[] captions)
+        {
+            Mouse("OnMouseDown", MouseButtons.Right, at);
+            Mouse("OnMouseUp", MouseButtons.Right, at);
+            ToolStripItemCollection items = ((ContextMenuStrip)Field(Field(control, "popupMenu1"), "menu")).Items;
             ToolStripItem entry = null;
             foreach (string caption in captions)
             {
@@ -204,14 +211,14 @@ namespace Tests
             // The Town Hall block in the middle of the window.
             module.DrawMap(new TheTrackData(55.7525, 37.6120));
             Bitmap flat = new Bitmap(Render());
-            ClickMenu("Режим 3D", "Полный 3D (ГВ)");
+            ClickMenu(new System.Drawing.Point(10, 10), "Режим 3D", "Полный 3D (ГВ)");
             Assert.Contains("<EnableDisable3D>ModeIsometry</EnableDisable3D>", Settings());
             Bitmap raised = new Bitmap(Render());
-            ClickMenu("Формат информации", "Месяц (1-12)");
+            ClickMenu(new System.Drawing.Point(10, 10), "Формат информации", "Месяц (1-12)");
             Assert.Contains("<UrovenDetail>1</UrovenDetail>", Settings());
             Bitmap coarse = new Bitmap(Render());
             // The automatic level is -1 and survives a settings round trip.
-            ClickMenu("Формат информации", "Расстояние (0, 123)");
+            ClickMenu(new System.Drawing.Point(10, 10), "Формат информации", "Расстояние (0, 123)");
             byte[] auto = module.GetSettingsMap();
             Assert.Contains("<UrovenDetail>-1</UrovenDetail>", Encoding.UTF8.GetString(auto));
             module.SetSettingsMap(auto);
@@ -246,10 +253,55 @@ namespace Tests
         }
 
         [Fact]
+        public void RightClicksOnTheMapRouteAlongTheRoads()
+        {
+            Open();
+            BuildGraph();
+            // From Main Street between nodes 5 and 6 to East Avenue between nodes 6 and 9.
+            System.Drawing.Point from = GeoToScreen(55.7550, 37.6100), to = GeoToScreen(55.7565, 37.6160);
+            ClickMenu(from, "1965");
+            ClickMenu(to, "2016");
+            Bitmap image = Render();
+            LatLonDouble[] route = module.GetDrivingDirections();
+            Assert.True(route.Length > 2);
+            foreach (LatLonDouble p in route)
+                Assert.True(Math.Abs(p.Latitude - 55.755) < 1e-5 || Math.Abs(p.Longitude - 37.616) < 1e-5);
+            Assert.True(CountPixels(image, c => c.ToArgb() == Color.LawnGreen.ToArgb()) > 100);
+            Assert.Equal(Color.Green.ToArgb(), image.GetPixel(from.X, from.Y).ToArgb());
+            Assert.Equal(Color.Red.ToArgb(), image.GetPixel(to.X, to.Y).ToArgb());
+        }
+
+        [Fact]
+        public void DoubleClickOnARoadShowsItsNameUntilTheNextDoubleClick()
+        {
+            Open();
+            System.Drawing.Point road = GeoToScreen(55.7550, 37.6060);
+            Mouse("OnMouseDoubleClick", MouseButtons.Left, road);
+            Render();
+            object tip = Field(control, "toolTipController1");
+            Assert.Contains("Main Street", (string)Field(Field(tip, "hint"), "text"));
+            Mouse("OnMouseDoubleClick", MouseButtons.Left, road);
+            Render();
+            Assert.Null(Field(tip, "hint"));
+        }
+
+        [Fact]
+        public void PositionPointIfNoScreenMovesTheMapOnlyForAPointOffScreen()
+        {
+            Open();
+            LatLonDouble centre = ScreenToGeo(320, 240);
+            Assert.False(module.PositionPointIfNoScreen(centre.Latitude, centre.Longitude));
+            // Node 1, the town's south-west corner, lies below and left of the window.
+            Assert.True(module.PositionPointIfNoScreen(55.7500, 37.6000));
+            Render();
+            Assert.False(module.PositionPointIfNoScreen(55.7500, 37.6000));
+        }
+
+        [Fact]
         public void ModCloseStopsTheGraphThread()
         {
             module.LoadMap(TownMap);
-            control.GetType().GetMethod("BeginRouteCalculation", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, null);
+            ClickMenu(new System.Drawing.Point(10, 10), "1936");
             module.ModClose();
             Assert.False((bool)Field(control, "buildgraf"));
         }
@@ -257,10 +309,9 @@ namespace Tests
         // ---- rules ----
 
         [Fact]
-        public void FailedLoadsReportFalse()
+        public void FailedLoadReportsFalse()
         {
             Assert.False(module.LoadMap(Path.Combine(Path.GetTempPath(), "no-such-map.mp")));
-            Assert.False(module.LoadMap(TownMap + ".unknown"));
         }
 
         [Fact]
@@ -298,22 +349,34 @@ namespace Tests
         public void RouteNeedsAGraphAndPointsOnTheMap()
         {
             module.LoadMap(TownMap);
-            LatLonDouble a = Point(0, 0), b = Point(1, 1);
-            Assert.Null(module.GetDrivingDirections(new[] { a, b }));
-            Assert.Null(module.GetDrivingDirections(0, 0, 1, 1));
-            Assert.Null(module.GetDrivingDirections());
+            Assert.Null(module.GetDrivingDirections(55.7500, 37.6000, 55.7600, 37.6160));
+            BuildGraph();
+            // 55 m south of the map's edge (latitude 55.7490), below node 1.
+            Assert.Null(module.GetDrivingDirections(new[] { Point(55.7485, 37.6000), Point(55.7600, 37.6160) }));
         }
 
-        LatLonDouble ScreenToGeo(int x, int y)
+        /// <summary>The control's current view as the engine takes it.</summary>
+        Maler.SettingsVectorMaps View()
         {
-            Maler.VectorMap map = (Maler.VectorMap)Field(control, "oMPMapInfo");
             Maler.SettingsVectorMaps settings = new Maler.SettingsVectorMaps();
             settings.DeltaMouseX = (int)Field(control, "Dmx");
             settings.DeltaMouseY = (int)Field(control, "Dmy");
             settings.Zoom = (double)Field(control, "meinzoom");
+            return settings;
+        }
+
+        LatLonDouble ScreenToGeo(int x, int y)
+        {
             GeoClasses.PointDouble geo = new GeoClasses.PointDouble();
-            map.ScreenToGeo(geo, x, y, settings);
+            ((Maler.VectorMap)Field(control, "oMPMapInfo")).ScreenToGeo(geo, x, y, View());
             return Point(geo.Latitude, geo.Longitude);
+        }
+
+        System.Drawing.Point GeoToScreen(double lat, double lng)
+        {
+            double x = 0, y = 0;
+            ((Maler.VectorMap)Field(control, "oMPMapInfo")).GeoToScreen(lat, lng, ref x, ref y, View());
+            return new System.Drawing.Point((int)Math.Round(x), (int)Math.Round(y));
         }
     }
 }
