@@ -15,9 +15,6 @@ namespace DevExpress.XtraBars.Docking
 {
 	public enum DockingStyle
 	{
-		Float,
-		Top,
-		Bottom,
 		Left,
 		Right,
 		Fill
@@ -129,12 +126,8 @@ namespace DevExpress.XtraBars.Docking
 				Rectangle area = ClientRectangle;
 				if (base.Dock == DockStyle.Left || base.Dock == DockStyle.Right)
 					area.Width = Math.Max(0, area.Width - SizingEdge);
-				if (base.Dock == DockStyle.Top || base.Dock == DockStyle.Bottom)
-					area.Height = Math.Max(0, area.Height - SizingEdge);
 				if (base.Dock == DockStyle.Right)
 					area.X += SizingEdge;
-				if (base.Dock == DockStyle.Bottom)
-					area.Y += SizingEdge;
 				return area;
 			}
 		}
@@ -164,12 +157,6 @@ namespace DevExpress.XtraBars.Docking
 			}
 			switch (dock)
 			{
-				case DockingStyle.Top:
-					base.Dock = DockStyle.Top;
-					break;
-				case DockingStyle.Bottom:
-					base.Dock = DockStyle.Bottom;
-					break;
 				case DockingStyle.Left:
 					base.Dock = DockStyle.Left;
 					break;
@@ -178,9 +165,6 @@ namespace DevExpress.XtraBars.Docking
 					break;
 				case DockingStyle.Fill:
 					base.Dock = DockStyle.Fill;
-					break;
-				default:
-					base.Dock = DockStyle.None;
 					break;
 			}
 		}
@@ -234,7 +218,7 @@ namespace DevExpress.XtraBars.Docking
 				ControlPaint.DrawCaptionButton(e.Graphics, CloseButtonBounds, CaptionButton.Close, ButtonState.Normal);
 		}
 
-		/// <summary>Dragging the inner edge of a panel docked to the form changes its width (or height).</summary>
+		/// <summary>Dragging the inner edge of a panel docked to the form changes its width.</summary>
 		protected override void OnMouseDown(MouseEventArgs e)
 		{
 			base.OnMouseDown(e);
@@ -250,20 +234,14 @@ namespace DevExpress.XtraBars.Docking
 			base.OnMouseMove(e);
 			if (dragSize.IsEmpty)
 			{
-				bool across = base.Dock == DockStyle.Left || base.Dock == DockStyle.Right;
-				Cursor = OnSizingEdge(e.Location) ? (across ? Cursors.VSplit : Cursors.HSplit) : Cursors.Default;
+				Cursor = OnSizingEdge(e.Location) ? Cursors.VSplit : Cursors.Default;
 				return;
 			}
 			int dx = MousePosition.X - dragStart.X;
-			int dy = MousePosition.Y - dragStart.Y;
 			if (base.Dock == DockStyle.Left)
 				Width = Math.Max(SizingEdge + 20, dragSize.Width + dx);
 			else if (base.Dock == DockStyle.Right)
 				Width = Math.Max(SizingEdge + 20, dragSize.Width - dx);
-			else if (base.Dock == DockStyle.Top)
-				Height = Math.Max(SizingEdge + CaptionHeight, dragSize.Height + dy);
-			else if (base.Dock == DockStyle.Bottom)
-				Height = Math.Max(SizingEdge + CaptionHeight, dragSize.Height - dy);
 		}
 
 		protected override void OnMouseUp(MouseEventArgs e)

@@ -17,22 +17,13 @@ namespace DevExpress.XtraBars
 {
 	public enum BarDockStyle
 	{
-		None,
-		Left,
 		Top,
-		Right,
 		Bottom
 	}
 
-	[Flags]
 	public enum BarCanDockStyle
 	{
-		Floating = 1,
-		Left = 2,
-		Top = 4,
-		Right = 8,
-		Bottom = 16,
-		All = 31
+		Bottom
 	}
 
 	public delegate void ItemClickEventHandler(object sender, ItemClickEventArgs e);
@@ -54,13 +45,10 @@ namespace DevExpress.XtraBars
 	/// <summary>One appearance of an item in a bar or menu.</summary>
 	public class BarItemLink
 	{
-		internal BarItemLink(BarItem item, ToolStripItem entry)
+		internal BarItemLink(ToolStripItem entry)
 		{
-			Item = item;
 			Entry = entry;
 		}
-
-		public BarItem Item { get; private set; }
 
 		internal ToolStripItem Entry { get; private set; }
 	}
@@ -125,18 +113,10 @@ namespace DevExpress.XtraBars
 
 	public class BarItems : Collection<BarItem>
 	{
-		internal BarManager Manager;
-
 		public void AddRange(BarItem[] items)
 		{
 			foreach (BarItem item in items)
 				Add(item);
-		}
-
-		protected override void InsertItem(int index, BarItem item)
-		{
-			item.Manager = Manager;
-			base.InsertItem(index, item);
 		}
 	}
 
@@ -163,7 +143,6 @@ namespace DevExpress.XtraBars
 		{
 			LinksPersistInfo = new LinksInfo();
 			OptionsBar = new BarOptions();
-			CanDockStyle = BarCanDockStyle.All;
 		}
 
 		public string BarName { get; set; }
@@ -191,9 +170,7 @@ namespace DevExpress.XtraBars
 			Bars = new Bars();
 			DockControls = new BarDockControls();
 			Items = new BarItems();
-			Items.Manager = this;
 			RepositoryItems = new RepositoryItemCollection();
-			AllowShowToolbarsPopup = true;
 			if (container != null)
 				container.Add(this);
 		}
@@ -256,14 +233,6 @@ namespace DevExpress.XtraBars
 			foreach (BarDockControl side in DockControls)
 				side.FitToBars();
 		}
-
-		internal Image GetImage(int index)
-		{
-			ImageCollection images = Images as ImageCollection;
-			if (images == null || index < 0 || index >= images.Images.Count)
-				return null;
-			return images.Images[index];
-		}
 	}
 
 	/// <summary>The strip of one side of the form that holds the bars docked there.</summary>
@@ -288,10 +257,6 @@ namespace DevExpress.XtraBars
 		}
 	}
 
-	public class StandaloneBarDockControl : BarDockControl
-	{
-	}
-
 	public class BarItem : Component
 	{
 		private string caption;
@@ -302,8 +267,6 @@ namespace DevExpress.XtraBars
 		public BarItem()
 		{
 			ItemAppearance = new StateAppearances();
-			ImageIndex = -1;
-			ImageIndexDisabled = -1;
 		}
 
 		public event ItemClickEventHandler ItemClick;
@@ -342,8 +305,6 @@ namespace DevExpress.XtraBars
 
 		public StateAppearances ItemAppearance { get; private set; }
 
-		public BarManager Manager { get; internal set; }
-
 		/// <summary>True for a strip that lists items as menu entries (a menu bar or a drop-down menu).</summary>
 		protected static bool IsMenu(ToolStrip strip)
 		{
@@ -354,16 +315,13 @@ namespace DevExpress.XtraBars
 		internal ToolStripItem CreateLink(ToolStrip strip)
 		{
 			ToolStripItem entry = CreateEntry(strip);
-			BarItemLink link = new BarItemLink(this, entry);
+			BarItemLink link = new BarItemLink(entry);
 			entry.Text = caption;
 			entry.Enabled = enabled;
 			if (ItemAppearance.Normal.UsedFont != null)
 				entry.Font = ItemAppearance.Normal.UsedFont;
-			Image image = Manager == null ? null : Manager.GetImage(ImageIndex);
-			if (image != null)
-				entry.Image = image;
 			if (!IsMenu(strip) && !(entry is ToolStripStatusLabel))
-				entry.DisplayStyle = image != null ? ToolStripItemDisplayStyle.Image : ToolStripItemDisplayStyle.Text;
+				entry.DisplayStyle = ToolStripItemDisplayStyle.Text;
 			entry.Click += delegate { OnClick(link); };
 			entries.Add(entry);
 			return entry;
@@ -432,11 +390,6 @@ namespace DevExpress.XtraBars
 	/// <summary>A text in a bar (the status bar).</summary>
 	public class BarStaticItem : BarItem
 	{
-		public BarStaticItem()
-		{
-			TextAlignment = StringAlignment.Center;
-		}
-
 		public StringAlignment TextAlignment { get; set; }
 
 		protected override ToolStripItem CreateEntry(ToolStrip strip)
@@ -444,8 +397,6 @@ namespace DevExpress.XtraBars
 			ToolStripStatusLabel entry = new ToolStripStatusLabel();
 			if (TextAlignment == StringAlignment.Near)
 				entry.TextAlign = ContentAlignment.MiddleLeft;
-			else if (TextAlignment == StringAlignment.Far)
-				entry.TextAlign = ContentAlignment.MiddleRight;
 			return entry;
 		}
 	}
@@ -555,7 +506,7 @@ namespace DevExpress.XtraBars
 			panel.Editing = false;
 			editValue = panel.Box.Text;
 			if (HiddenEditor != null)
-				HiddenEditor(this, new ItemClickEventArgs(this, new BarItemLink(this, entry)));
+				HiddenEditor(this, new ItemClickEventArgs(this, new BarItemLink(entry)));
 		}
 
 		/// <summary>The caption (as the control's Text) and the text box of one menu entry.</summary>

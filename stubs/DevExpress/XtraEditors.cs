@@ -32,7 +32,6 @@ namespace DevExpress.XtraEditors
 
 	public enum ImageLocation
 	{
-		Default,
 		MiddleCenter
 	}
 
@@ -162,31 +161,22 @@ namespace DevExpress.XtraEditors.Controls
 	{
 		public EditorButton(ButtonPredefines kind)
 		{
-			Kind = kind;
-			Enabled = true;
-			Visible = true;
 		}
 
 		public EditorButton(ButtonPredefines kind, string caption, int width, bool enabled, bool visible, bool isLeft,
 			ImageLocation imageLocation, Image image, KeyShortcut shortcut, AppearanceObject appearance, string toolTip,
 			object tag, object superTip, bool enableImageTransparency)
 		{
-			Kind = kind;
 			Caption = caption;
 			Enabled = enabled;
 			Visible = visible;
-			Image = image;
 		}
-
-		public ButtonPredefines Kind { get; set; }
 
 		public string Caption { get; set; }
 
 		public bool Enabled { get; set; }
 
 		public bool Visible { get; set; }
-
-		public Image Image { get; set; }
 
 		/// <summary>The position of the button in its owner's Buttons.</summary>
 		public int Index
@@ -216,13 +206,7 @@ namespace DevExpress.XtraEditors.Controls
 	{
 		public LookUpColumnInfo(string fieldName, string caption)
 		{
-			FieldName = fieldName;
-			Caption = caption;
 		}
-
-		public string FieldName { get; set; }
-
-		public string Caption { get; set; }
 	}
 
 	public class LookUpColumnInfoCollection : Collection<LookUpColumnInfo>
@@ -240,11 +224,8 @@ namespace DevExpress.XtraEditors.Controls
 	{
 		public ChangingEventArgs(object oldValue, object newValue)
 		{
-			OldValue = oldValue;
 			NewValue = newValue;
 		}
-
-		public object OldValue { get; private set; }
 
 		public object NewValue { get; set; }
 	}
@@ -267,11 +248,6 @@ namespace DevExpress.XtraEditors.Repository
 	/// <summary>Settings and events of an editor, shared by the cells or menu items that use it.</summary>
 	public class RepositoryItem : Component, ISupportInitialize
 	{
-		public RepositoryItem()
-		{
-			AutoHeight = true;
-		}
-
 		public bool AutoHeight { get; set; }
 
 		public string Name { get; set; }
