@@ -1,0 +1,289 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using System.Windows.Forms;
+using System.Xml.Serialization;
+using ClassLibrary1;
+using DevExpress.XtraBars;
+using DevExpress.XtraBars.Docking;
+using DevExpress.XtraEditors;
+using GpsPars;
+using NavigatorShell;
+using Shared;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The shell's jobs that need a map plug-in, through NavigatorForm. The scan finds no plug-in in this build
+    /// (its file pattern is a hidden string), so each test gives mapModuleTypes what the scan would have found.
+    /// </summary>
+    public class ShellMapTests
+    {
+        static readonly string Data = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data");
+        static readonly string Town = Path.Combine(Data, "town.mp");
+        static readonly string TownPoints = Path.Combine(Data, "town_points.chp");
+
+        static object Field(object o, string name)
+        {
+            for (Type type = o.GetType(); type != null; type = type.BaseType)
+            {
+                FieldInfo field = type.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly);
+                if (field != null)
+                    return field.GetValue(o);
+            }
+            throw new MissingFieldException(o.GetType().Name, name);
+        }
+
+        static T Get<T>(object o, string name)
+        {
+            return (T)Field(o, name);
+        }
+
+        static void Set(object o, string name, object value)
+        {
+            o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(o, value);
+        }
+
+        static object Call(object o, string name, params object[] args)
+        {
+            return o.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, args);
+        }
+
+        static void Until(Func<bool> done)
+        {
+            DateTime end = DateTime.Now.AddSeconds(60);
+            while (!done() && DateTime.Now < end)
+            {
+                Application.DoEvents();
+                Thread.Sleep(5);
+            }
+            Assert.True(done());
+        }
+
+        /// <summary>Runs look once on the first open form of type T that ready accepts; look closes it.</summary>
+        static System.Windows.Forms.Timer WhenShown<T>(Func<T, bool> ready, Action<T> look) where T : Form
+        {
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
+            timer.Tick += delegate
+            {
+                T dialog = Application.OpenForms.OfType<T>().FirstOrDefault(ready);
+                if (dialog == null)
+                    return;
+                timer.Stop();
+                look(dialog);
+            };
+            timer.Start();
+            return timer;
+        }
+
+        /// <summary>A shell whose plug-in scan found the map module.</summary>
+        static NavigatorForm Shell()
+        {
+            NavigatorForm form = new NavigatorForm();
+            Set(form, "mapModuleTypes", new[] { typeof(VectorMapMod) });
+            return form;
+        }
+
+        /// <summary>Starts the shell as the program does; the port dialog gets a port that does not exist.</summary>
+        static NavigatorForm Start()
+        {
+            NavigatorForm form = new NavigatorForm();
+            bool shown = false;
+            form.Shown += delegate { shown = true; };
+            // The port dialog shows after the scan and before the saved map windows reopen.
+            using (WhenShown<XtraSelectPortForm>(dialog => true, dialog =>
+            {
+                Set(form, "mapModuleTypes", new[] { typeof(VectorMapMod) });
+                Get<LookUpEdit>(dialog, "_PortsLookUpEdit").EditValue = "none";
+                dialog.Close();
+            }))
+            {
+                try
+                {
+                    form.Show();
+                    Until(() => shown);
+                }
+                catch
+                {
+                    form.Dispose();
+                    throw;
+                }
+            }
+            return form;
+        }
+
+        static DockPanel MapPanel(NavigatorForm form)
+        {
+            return Get<DockManager>(form, "dockManager").Panels.Single(panel => panel.Tag is WindowMapMod);
+        }
+
+        static WindowMapMod Module(NavigatorForm form)
+        {
+            return (WindowMapMod)MapPanel(form).Tag;
+        }
+
+        static double Zoom(WindowMapMod module)
+        {
+            return Get<double>(module.GetUserControl(), "meinzoom");
+        }
+
+        /// <summary>Hands the town's check points to the shell as a plug-in does through the host.</summary>
+        static GroupCheckPoint[] HandPoints(NavigatorForm form)
+        {
+            GroupCheckPoint[] points = null;
+            Assert.True(ResourceKeys.af(TownPoints, ref points));
+            Assert.True(Get<NaviApplicationBase>(form, "appHost").LoadNewChpArray(points));
+            return points;
+        }
+
+        static string Sentence(string body)
+        {
+            int sum = 0;
+            foreach (byte b in Encoding.GetEncoding(1251).GetBytes(body))
+                sum ^= b;
+            return "$" + body + "*" + sum.ToString("X2");
+        }
+
+        // ---- jobs ----
+
+        [Fact]
+        public void OpenMapDocksThePluginWithTheFormsPointsAndTracks()
+        {
+            using (NavigatorForm form = Shell())
+            {
+                GroupCheckPoint[] points = HandPoints(form);
+                GroupTrackData[] tracks = null;
+                ResourceKeys.ad(Path.Combine(Data, "shell_track1.ttn"), ref tracks);
+                Set(form, "trackGroups", tracks);
+                Get<BarCheckItem>(form, "showTrackItem").Checked = true;
+                // The user picks the map in the open dialog.
+                OpenFileDialog dialog = Get<OpenFileDialog>(form, "openMapDialog");
+                using (WhenShown<Form>(shown => shown == Field(dialog, "form"), shown =>
+                {
+                    Get<ComboBox>(dialog, "fileNameComboBox").Text = Town;
+                    Get<Button>(dialog, "openSaveButton").PerformClick();
+                }))
+                    Call(form, "OpenMapItemClick", null, null);
+
+                DockPanel panel = MapPanel(form);
+                WindowMapMod module = (WindowMapMod)panel.Tag;
+                Assert.Equal("town.mp", panel.Text);
+                Assert.Same(module.GetUserControl(), panel.Controls[0]);
+                Assert.Equal(Town, module.GetFullMapPath());
+                Assert.Same(points, Field(module.GetUserControl(), "checkPoints"));
+                Assert.Same(tracks, Field(module.GetUserControl(), "referenceTracks"));
+            }
+        }
+
+        [Fact]
+        public void ZoomItemsZoomTheMap()
+        {
+            using (NavigatorForm form = Shell())
+            {
+                Call(form, "OpenMapWindows", Town, null, Guid.Empty);
+                WindowMapMod module = Module(form);
+                double opened = Zoom(module);
+                Call(form, "ZoomInItemClick", null, null);
+                Assert.Equal(opened * 1.1, Zoom(module), 12);
+                Call(form, "ZoomOutItemClick", null, null);
+                Call(form, "ZoomOutItemClick", null, null);
+                Assert.Equal(opened / 1.1, Zoom(module), 12);
+            }
+        }
+
+        [Fact]
+        public void GpsFixMovesTheMapOnlyWhileConnected()
+        {
+            using (NavigatorForm form = Shell())
+            {
+                Call(form, "OpenMapWindows", Town, null, Guid.Empty);
+                UserControl map = Module(form).GetUserControl();
+                Func<System.Drawing.Point> offset = () => new System.Drawing.Point(Get<int>(map, "vanillDmx"), Get<int>(map, "vanillDmy"));
+                System.Drawing.Point opened = offset();
+                // Node 9, the town's north-east corner (55.7600, 37.6160).
+                string fix = Sentence("GPRMC,101500.00,A,5545.6000,N,03736.9600,E,10.0,90.0,010524,,");
+                GPSHandler gps = Get<GPSHandler>(form, "gps");
+                gps.ProcessSentence(fix);
+                Assert.Equal(opened, offset());
+                Get<BarCheckItem>(form, "connectItem").Checked = true;
+                gps.ProcessSentence(fix);
+                Maler.SettingsVectorMaps view = new Maler.SettingsVectorMaps { DeltaMouseX = offset().X, DeltaMouseY = offset().Y, Zoom = Get<double>(map, "meinzoom") };
+                double x = 0, y = 0;
+                Get<Maler.VectorMap>(map, "oMPMapInfo").GeoToScreen(55.7600, 37.6160, ref x, ref y, view);
+                Assert.InRange(x, map.Width / 2 - 1, map.Width / 2 + 1);
+                Assert.InRange(y, map.Height / 2 - 1, map.Height / 2 + 1);
+            }
+        }
+
+        [Fact]
+        public void RouteDialogRoutesTheMapBetweenThePickedPoints()
+        {
+            using (NavigatorForm form = Shell())
+            {
+                HandPoints(form);
+                Call(form, "OpenMapWindows", Town, null, Guid.Empty);
+                WindowMapMod module = Module(form);
+                BuildGraph(module.GetUserControl());
+                using (WhenShown<xfGetDirectionsChpForm>(dialog => Get<LookUpEdit>(dialog, "cmbFrom").Properties.DataSource != null, dialog =>
+                {
+                    Get<LookUpEdit>(dialog, "cmbFrom").EditValue = "Почта";
+                    Get<LookUpEdit>(dialog, "cmbTo").EditValue = "Рынок";
+                    Get<SimpleButton>(dialog, "getDirectionBtn").PerformClick();
+                }))
+                    Call(form, "CreateChpItemClick", null, null);
+                LatLonDouble[] route = module.GetDrivingDirections();
+                Assert.NotNull(route);
+                Assert.Equal(new[] { 55.7550, 37.6000, 55.7600, 37.6160 }, new[] { route[0].Latitude, route[0].Longitude, route.Last().Latitude, route.Last().Longitude }.Select(v => Math.Round(v, 4)));
+                Assert.Equal("Рынок", Get<string>(form, "endName"));
+            }
+        }
+
+        /// <summary>The user right-clicks the map and picks the route item while it has no graph (caption 1936).</summary>
+        static void BuildGraph(UserControl map)
+        {
+            foreach (string raise in new[] { "OnMouseDown", "OnMouseUp" })
+                typeof(Control).GetMethod(raise, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(map, new object[] { new MouseEventArgs(MouseButtons.Right, 1, 10, 10, 0) });
+            ContextMenuStrip menu = Get<ContextMenuStrip>(Field(map, "popupMenu1"), "menu");
+            menu.Items.Cast<ToolStripItem>().Single(item => item.Text == "1936").PerformClick();
+            Until(() => !Get<bool>(map, "buildgraf") && (bool)Call(map, "HasMapGraph"));
+        }
+
+        [Fact]
+        public void ExitSavesTheMapWindowAndTheNextStartReopensIt()
+        {
+            NavigatorForm first = null, next = null;
+            try
+            {
+                File.Delete("4695");
+                first = Start();
+                Call(first, "OpenMapWindows", Town, null, Guid.Empty);
+                Call(first, "ZoomInItemClick", null, null);
+                Guid panelId = MapPanel(first).ID;
+                double zoom = Zoom(Module(first));
+                Call(first, "ExitItemClick", null, null);
+                SettingsNavigator saved;
+                using (FileStream file = File.OpenRead("4695"))
+                    saved = (SettingsNavigator)new XmlSerializer(typeof(SettingsNavigator)).Deserialize(file);
+                Assert.Equal(Town, saved.setwindowmap.Single().OpenMapFile);
+                Assert.Equal(panelId, saved.setwindowmap.Single().dockguid);
+
+                next = Start();
+                DockPanel panel = MapPanel(next);
+                Assert.Equal(panelId, panel.ID);
+                Assert.Equal("town.mp", panel.Text);
+                Assert.Equal(Town, Module(next).GetFullMapPath());
+                Assert.Equal(zoom, Zoom(Module(next)));
+            }
+            finally
+            {
+                first?.Dispose();
+                next?.Dispose();
+                File.Delete("4695");
+            }
+        }
+    }
+}
