@@ -165,13 +165,10 @@ namespace Tests
                 Port = Marshal.PtrToStringAnsi(ptsname(master));
             }
 
-            /// <summary>Sends "$body*hh", hh the XOR of the body's bytes.</summary>
+            /// <summary>Sends the sentence of body.</summary>
             internal void Send(string body)
             {
-                byte sum = 0;
-                foreach (byte b in Cp1251.GetBytes(body))
-                    sum ^= b;
-                byte[] sentence = Cp1251.GetBytes("$" + body + "*" + sum.ToString("X2") + "\r\n");
+                byte[] sentence = Cp1251.GetBytes(TestSupport.Sentence(body) + "\r\n");
                 write(master, sentence, (IntPtr)sentence.Length);
             }
 

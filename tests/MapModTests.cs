@@ -9,6 +9,7 @@ using System.Windows.Forms;
 using ClassLibrary1;
 using Shared;
 using Xunit;
+using static Tests.TestSupport;
 
 namespace Tests
 {
@@ -36,22 +37,6 @@ namespace Tests
         {
             module.ModClose();
             form.Dispose();
-        }
-
-        static object Field(object owner, string name)
-        {
-            return owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
-        }
-
-        static void Until(Func<bool> done)
-        {
-            DateTime end = DateTime.Now.AddSeconds(60);
-            while (!done() && DateTime.Now < end)
-            {
-                Application.DoEvents();
-                Thread.Sleep(5);
-            }
-            Assert.True(done());
         }
 
         /// <summary>Paints the control and waits for the render thread; returns the finished picture.</summary>

@@ -14,6 +14,7 @@ using GpsPars;
 using NavigatorShell;
 using Shared;
 using Xunit;
+using static Tests.TestSupport;
 
 namespace Tests
 {
@@ -26,43 +27,6 @@ namespace Tests
         static readonly string Data = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data");
         static readonly string Town = Path.Combine(Data, "town.mp");
         static readonly string TownPoints = Path.Combine(Data, "town_points.chp");
-
-        static object Field(object o, string name)
-        {
-            for (Type type = o.GetType(); type != null; type = type.BaseType)
-            {
-                FieldInfo field = type.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly);
-                if (field != null)
-                    return field.GetValue(o);
-            }
-            throw new MissingFieldException(o.GetType().Name, name);
-        }
-
-        static T Get<T>(object o, string name)
-        {
-            return (T)Field(o, name);
-        }
-
-        static void Set(object o, string name, object value)
-        {
-            o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(o, value);
-        }
-
-        static object Call(object o, string name, params object[] args)
-        {
-            return o.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, args);
-        }
-
-        static void Until(Func<bool> done)
-        {
-            DateTime end = DateTime.Now.AddSeconds(60);
-            while (!done() && DateTime.Now < end)
-            {
-                Application.DoEvents();
-                Thread.Sleep(5);
-            }
-            Assert.True(done());
-        }
 
         /// <summary>Runs look once on the first open form of type T that ready accepts; look closes it.</summary>
         static System.Windows.Forms.Timer WhenShown<T>(Func<T, bool> ready, Action<T> look) where T : Form
@@ -138,14 +102,6 @@ namespace Tests
             Assert.True(ResourceKeys.af(TownPoints, ref points));
             Assert.True(Get<NaviApplicationBase>(form, "appHost").LoadNewChpArray(points));
             return points;
-        }
-
-        static string Sentence(string body)
-        {
-            int sum = 0;
-            foreach (byte b in Encoding.GetEncoding(1251).GetBytes(body))
-                sum ^= b;
-            return "$" + body + "*" + sum.ToString("X2");
         }
 
         // ---- jobs ----

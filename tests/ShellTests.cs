@@ -15,6 +15,7 @@ using Maler;
 using NavigatorShell;
 using Shared;
 using Xunit;
+using static Tests.TestSupport;
 
 namespace Tests
 {
@@ -22,29 +23,6 @@ namespace Tests
     {
         private static readonly string Data = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data");
         private static readonly string Chp = Path.Combine(Data, "shell_points.chp");
-
-        private static T Get<T>(object o, string name)
-        {
-            return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
-        }
-
-        private static void Set(object o, string name, object value)
-        {
-            o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(o, value);
-        }
-
-        private static object Call(object o, string name, params object[] args)
-        {
-            return o.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, args);
-        }
-
-        private static string Sentence(string body)
-        {
-            int sum = 0;
-            foreach (byte b in Encoding.GetEncoding(1251).GetBytes(body))
-                sum ^= b;
-            return "$" + body + "*" + sum.ToString("X2");
-        }
 
         private static NavigatorForm FormWithDataFolder()
         {
