@@ -291,6 +291,31 @@ namespace Tests
             Assert.False((bool)Field(control, "buildgraf"));
         }
 
+        [Fact]
+        public void SaveMapWritesAnAgvThatOpensAgain()
+        {
+            Open();
+            string path = Path.Combine(Path.GetTempPath(), "mapmodtests-" + Guid.NewGuid().ToString("N") + ".agv");
+            // The user names the file in the save dialog.
+            SaveFileDialog dialog = (SaveFileDialog)Field(control, "saveFileDialog1");
+            using (WhenShown<Form>(shown => shown == Field(dialog, "form"), shown =>
+            {
+                Get<ComboBox>(dialog, "fileNameComboBox").Text = path;
+                Get<Button>(dialog, "openSaveButton").PerformClick();
+            }))
+                ClickMenu(new System.Drawing.Point(10, 10), "Сохранить карту");
+            try
+            {
+                Assert.True(module.LoadMap(path));
+                Bitmap image = Render();
+                Assert.True(CountPixels(image, c => c.ToArgb() != Color.FromArgb(128, 128, 128).ToArgb()) > image.Width * image.Height / 2);
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
         // ---- rules ----
 
         [Fact]

@@ -28,22 +28,6 @@ namespace Tests
         static readonly string Town = Path.Combine(Data, "town.mp");
         static readonly string TownPoints = Path.Combine(Data, "town_points.chp");
 
-        /// <summary>Runs look once on the first open form of type T that ready accepts; look closes it.</summary>
-        static System.Windows.Forms.Timer WhenShown<T>(Func<T, bool> ready, Action<T> look) where T : Form
-        {
-            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
-            timer.Tick += delegate
-            {
-                T dialog = Application.OpenForms.OfType<T>().FirstOrDefault(ready);
-                if (dialog == null)
-                    return;
-                timer.Stop();
-                look(dialog);
-            };
-            timer.Start();
-            return timer;
-        }
-
         /// <summary>A shell whose plug-in scan found the map module.</summary>
         static NavigatorForm Shell()
         {

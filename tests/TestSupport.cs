@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Threading;
@@ -46,6 +47,22 @@ namespace Tests
                 Thread.Sleep(5);
             }
             Assert.True(done());
+        }
+
+        /// <summary>Runs look once on the first open form of type T that ready accepts; look closes it.</summary>
+        public static System.Windows.Forms.Timer WhenShown<T>(Func<T, bool> ready, Action<T> look) where T : Form
+        {
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
+            timer.Tick += delegate
+            {
+                T dialog = Application.OpenForms.OfType<T>().FirstOrDefault(ready);
+                if (dialog == null)
+                    return;
+                timer.Stop();
+                look(dialog);
+            };
+            timer.Start();
+            return timer;
         }
 
         /// <summary>"$body*hh", hh the XOR of the body's cp1251 bytes.</summary>
