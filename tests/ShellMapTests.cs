@@ -19,8 +19,7 @@ using static Tests.TestSupport;
 namespace Tests
 {
     /// <summary>
-    /// The shell's jobs that need a map plug-in, through NavigatorForm. The scan finds no plug-in in this build
-    /// (its file pattern is a hidden string), so each test gives mapModuleTypes what the scan would have found.
+    /// The shell's jobs that need a map plug-in, through NavigatorForm, with the plug-in its scan finds beside it.
     /// </summary>
     public class ShellMapTests
     {
@@ -28,12 +27,11 @@ namespace Tests
         static readonly string Town = Path.Combine(Data, "town.mp");
         static readonly string TownPoints = Path.Combine(Data, "town_points.chp");
 
-        /// <summary>A shell whose plug-in scan found the map module.</summary>
+        /// <summary>Starts the shell with no saved settings.</summary>
         static NavigatorForm Shell()
         {
-            NavigatorForm form = new NavigatorForm();
-            Set(form, "mapModuleTypes", new[] { typeof(VectorMapMod) });
-            return form;
+            File.Delete("4695");
+            return Start();
         }
 
         /// <summary>Starts the shell as the program does; the port dialog gets a port that does not exist.</summary>
@@ -42,10 +40,8 @@ namespace Tests
             NavigatorForm form = new NavigatorForm();
             bool shown = false;
             form.Shown += delegate { shown = true; };
-            // The port dialog shows after the scan and before the saved map windows reopen.
             using (WhenShown<XtraSelectPortForm>(dialog => true, dialog =>
             {
-                Set(form, "mapModuleTypes", new[] { typeof(VectorMapMod) });
                 Get<LookUpEdit>(dialog, "_PortsLookUpEdit").EditValue = "none";
                 dialog.Close();
             }))

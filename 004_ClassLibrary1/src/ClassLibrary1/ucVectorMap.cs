@@ -804,6 +804,8 @@ namespace ClassLibrary1
     /// </summary>
     private void UCMap_MouseDown( object sender, MouseEventArgs e )
     {
+      // Mono sends the wheel to the focused control and gives no focus on a click.
+      Focus();
       if (e.Button == System.Windows.Forms.MouseButtons.Left)
       {
         // The drag starts from the clamped offset, so a desired value left off-limits by earlier
