@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Windows.Forms;
@@ -12,6 +11,7 @@ using GpsPars;
 using NavigatorShell;
 using Shared;
 using Xunit;
+using static Tests.TestSupport;
 
 namespace Tests
 {
@@ -29,14 +29,14 @@ namespace Tests
         public DeviceTests()
         {
             Directory.CreateDirectory(dataDirectory);
-            Set("dataDirectory", dataDirectory);
+            Set(form, "dataDirectory", dataDirectory);
             IntPtr handle = form.Handle;
-            Get<GPSHandler>("gps").Start(line.Port, 115200);
+            Get<GPSHandler>(form, "gps").Start(line.Port, 115200);
         }
 
         public void Dispose()
         {
-            Get<GPSHandler>("gps").Dispose();
+            Get<GPSHandler>(form, "gps").Dispose();
             form.Dispose();
             line.Dispose();
             Directory.Delete(dataDirectory, true);
@@ -45,10 +45,10 @@ namespace Tests
         [Fact]
         public void FixFromTheLineIsRecordedAndOfferedAsCurrentPosition()
         {
-            Get<BarCheckItem>("recordTrackItem").Checked = true;
+            Get<BarCheckItem>(form, "recordTrackItem").Checked = true;
             line.Send("GPRMC,101500.00,A,5545.0720,N,03737.1040,E,10.0,90.0,010524,,,A");
-            List<TheTrackData> track = Get<List<TheTrackData>>("recordedTrack");
-            Assert.True(WaitFor(() => track.Count == 1));
+            List<TheTrackData> track = Get<List<TheTrackData>>(form, "recordedTrack");
+            Until(() => track.Count == 1);
             Assert.Equal(new[] { 55.7512, 37.6184, 18.52 }, new[] { track[0].Lat, track[0].Lng, track[0].Speed }.Select(v => Math.Round(v, 6)));
             Assert.Equal(new DateTime(2024, 5, 1, 10, 15, 0), track[0].datatime);
             // The route dialog's current-position option is offered from this copy.
@@ -60,7 +60,7 @@ namespace Tests
         {
             line.Send("AGSMS,0_1_0_Проверка связи");
             line.Send("AGSMS,0_1_0_Проверка связи");
-            Assert.True(WaitFor(() => line.Received() == "50305030"));
+            Until(() => line.Received() == "50305030");
             Assert.Equal(new[] { "Проверка связи" }, StoredMessages().Select(m => m._AgMessage));
         }
 
@@ -68,19 +68,19 @@ namespace Tests
         public void TwoPartMessageAfterASingleOneIsJoinedAndStored()
         {
             line.Send("AGSMS,0_1_0_Проверка связи");
-            Assert.True(WaitFor(() => StoredMessages().Length == 1));
+            Until(() => StoredMessages().Length == 1);
             // Every stored message takes one file name while the name pattern is a hidden string.
             File.Delete(Directory.GetFiles(dataDirectory).Single());
             line.Send("AGSMS,0_1_2_Груз принят. ");
             line.Send("AGSMS,0_2_2_Выезд в 10:00");
-            Assert.True(WaitFor(() => StoredMessages().Length == 1 && Directory.GetFiles(dataDirectory).Length == 1));
+            Until(() => StoredMessages().Length == 1 && Directory.GetFiles(dataDirectory).Length == 1);
             Assert.Equal("Груз принят. Выезд в 10:00", StoredMessages().Single()._AgMessage);
         }
 
         [Fact]
         public void FailedDeviceCheckClosesTheProgramOnceNoDialogHoldsIt()
         {
-            Set("failedChecks", 3);
+            Set(form, "failedChecks", 3);
             Timer closer = new Timer { Interval = 100 };
             closer.Tick += delegate
             {
@@ -92,11 +92,11 @@ namespace Tests
             {
                 // An open modal dialog disables its owner, and Mono ignores Close on a disabled form.
                 form.Enabled = false;
-                typeof(NavigatorForm).GetMethod("StateTimerTick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { null, EventArgs.Empty });
+                Call(form, "StateTimerTick", null, EventArgs.Empty);
                 Assert.False(form.IsDisposed);
-                Assert.True(Get<Timer>("stateTimer").Enabled);
+                Assert.True(Get<Timer>(form, "stateTimer").Enabled);
                 form.Enabled = true;
-                typeof(NavigatorForm).GetMethod("StateTimerTick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { null, EventArgs.Empty });
+                Call(form, "StateTimerTick", null, EventArgs.Empty);
                 Assert.True(form.IsDisposed);
             }
             finally
@@ -115,29 +115,6 @@ namespace Tests
                     messages.Add((AgMessageClass)serializer.Deserialize(input));
             }
             return messages.Where(m => m._PartsTotal == 0).ToArray();
-        }
-
-        private static bool WaitFor(Func<bool> done)
-        {
-            DateTime until = DateTime.Now.AddSeconds(5);
-            while (!done())
-            {
-                if (DateTime.Now > until)
-                    return false;
-                Application.DoEvents();
-                System.Threading.Thread.Sleep(10);
-            }
-            return true;
-        }
-
-        private T Get<T>(string field)
-        {
-            return (T)typeof(NavigatorForm).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
-        }
-
-        private void Set(string field, object value)
-        {
-            typeof(NavigatorForm).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(form, value);
         }
 
         /// <summary>A pseudo-terminal: the program opens Port, the test is the device on the other side.</summary>

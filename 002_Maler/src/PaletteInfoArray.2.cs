@@ -5,9 +5,9 @@ namespace Maler
     public partial class PaletteInfoArray
     {
         /// <summary>
-        /// Returns the central angle between two lat/lng points given in degrees, scaled by
-        /// DegreeFactor. The numerator and denominator are the sine and cosine parts of the angle,
-        /// combined through a single arctangent.
+        /// Returns the great-circle distance between two lat/lng points given in degrees: the
+        /// central angle times MainAxis, so in metres. The numerator and denominator are the sine
+        /// and cosine parts of the angle, combined through Math.Atan2.
         /// </summary>
         internal static double Vincenty(double lat1, double lng1, double lat2, double lng2)
         {

@@ -840,8 +840,9 @@ namespace NavigatorShell
 					}
 					if (lastMessage != null)
 					{
-						// A part number at or below the last one seen for this type is treated as
-						// a repeat and ignored.
+						// Only after a part of a split message (parts total not 0) is a part number
+						// at or below that one for the same type treated as a repeat and ignored;
+						// after a single message (part 1, total 0) nothing is.
 						if (lastMessage._PartsTotal != 0 && lastMessage._PartNumber >= message._PartNumber && lastMessage._mtype == message._mtype)
 							return result;
 					}

@@ -1073,7 +1073,8 @@ namespace ClassLibrary1
       {
         return ;
       }
-      // The Tag byte is the detail level and also the item's index in arrDetail.
+      // For the fixed levels the Tag byte is the detail level and also the item's index in
+      // arrDetail; the automatic item's Tag is -1.
       int value = System.Convert.ToInt32( (e.Item as BarCheckItem).Tag );
       ( e.Item as BarCheckItem ).Checked = true;
       int N_cnt;
