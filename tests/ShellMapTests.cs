@@ -155,6 +155,54 @@ namespace Tests
             }
         }
 
+        /// <summary>Where the map control draws a geographic point.</summary>
+        static System.Drawing.Point OnScreen(UserControl map, double lat, double lng)
+        {
+            map.Refresh();
+            Maler.SettingsVectorMaps view = new Maler.SettingsVectorMaps { DeltaMouseX = Get<int>(map, "Dmx"), DeltaMouseY = Get<int>(map, "Dmy"), Zoom = Get<double>(map, "meinzoom") };
+            double x = 0, y = 0;
+            Get<Maler.VectorMap>(map, "oMPMapInfo").GeoToScreen(lat, lng, ref x, ref y, view);
+            return new System.Drawing.Point((int)Math.Round(x), (int)Math.Round(y));
+        }
+
+        /// <summary>Turns the wheel a notch in as Mono does: at whichever control has the focus.</summary>
+        static void Wheel(UserControl map, System.Drawing.Point at)
+        {
+            Func<Control, System.Collections.Generic.IEnumerable<Control>> tree = null;
+            tree = control => new[] { control }.Concat(control.Controls.Cast<Control>().SelectMany(tree));
+            Control focused = Application.OpenForms.Cast<Form>().ToArray().SelectMany(tree).FirstOrDefault(control => control.Focused);
+            if (focused != null)
+                Call(focused, "OnMouseWheel", new MouseEventArgs(MouseButtons.None, 0, at.X, at.Y, 120));
+        }
+
+        [Fact]
+        public void WheelZoomsTheMapAfterAClickAndAfterAHint()
+        {
+            using (NavigatorForm form = Shell())
+            {
+                Call(form, "OpenMapWindows", Town, null, Guid.Empty);
+                UserControl map = Module(form).GetUserControl();
+                System.Drawing.Point lake = OnScreen(map, 55.7525, 37.6040);
+                Get<DevExpress.XtraTreeList.TreeList>(form, "tracksTree").Focus();
+                Call(map, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, lake.X, lake.Y, 0));
+                Call(map, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, lake.X, lake.Y, 0));
+                double opened = Get<double>(map, "meinzoom");
+                for (int i = 0; i < 30; i++)
+                    Wheel(map, lake);
+                Assert.True(Get<double>(map, "meinzoom") > opened * 10);
+                // The zoom keeps the point under the cursor (each notch rounds the offset to a pixel).
+                Assert.InRange(OnScreen(map, 55.7525, 37.6040).X, lake.X - 10, lake.X + 10);
+
+                Call(map, "OnMouseDoubleClick", new MouseEventArgs(MouseButtons.Left, 2, lake.X, lake.Y, 0));
+                Assert.NotNull(Field(map, "toolTipController1"));
+                for (int i = 0; i < 20; i++)
+                    Application.DoEvents();
+                double hinted = Get<double>(map, "meinzoom");
+                Wheel(map, lake);
+                Assert.True(Get<double>(map, "meinzoom") > hinted);
+            }
+        }
+
         [Fact]
         public void RouteDialogRoutesTheMapBetweenThePickedPoints()
         {
