@@ -6,7 +6,6 @@ using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using System.Xml.Serialization;
-using ClassLibrary1;
 using DevExpress.XtraBars;
 using DevExpress.XtraBars.Docking;
 using DevExpress.XtraEditors;
@@ -166,7 +165,7 @@ namespace Tests
         }
 
         /// <summary>Turns the wheel a notch in as Mono does: at whichever control has the focus.</summary>
-        static void Wheel(UserControl map, System.Drawing.Point at)
+        static void Wheel(System.Drawing.Point at)
         {
             Func<Control, System.Collections.Generic.IEnumerable<Control>> tree = null;
             tree = control => new[] { control }.Concat(control.Controls.Cast<Control>().SelectMany(tree));
@@ -188,7 +187,7 @@ namespace Tests
                 Call(map, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, lake.X, lake.Y, 0));
                 double opened = Get<double>(map, "meinzoom");
                 for (int i = 0; i < 30; i++)
-                    Wheel(map, lake);
+                    Wheel(lake);
                 Assert.True(Get<double>(map, "meinzoom") > opened * 10);
                 // The zoom keeps the point under the cursor (each notch rounds the offset to a pixel).
                 Assert.InRange(OnScreen(map, 55.7525, 37.6040).X, lake.X - 10, lake.X + 10);
@@ -198,7 +197,7 @@ namespace Tests
                 for (int i = 0; i < 20; i++)
                     Application.DoEvents();
                 double hinted = Get<double>(map, "meinzoom");
-                Wheel(map, lake);
+                Wheel(lake);
                 Assert.True(Get<double>(map, "meinzoom") > hinted);
             }
         }
