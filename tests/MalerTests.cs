@@ -114,6 +114,11 @@ namespace Tests
 			// The Atlas tile reaches 37.630; the town alone ends at 37.617.
 			Assert.Equal(37.630, map.MaxLng, 6);
 			Assert.Contains("Farm Shop", Pick(map, 55.7565, 37.6290));
+
+			// A coordinate that does not parse drops its point, and the roads after it still read.
+			string broken = Path.Combine(TempDir(), "broken.mp");
+			File.WriteAllText(broken, File.ReadAllText(Town).Replace("(55.7500,37.6000),(55.7500,37.6080),(55.7500,37.6160)", "(55.7500,37.6000),(55.7500,x),(55.7500,37.6160)"));
+			Assert.Contains("Main Street", Pick(Open(broken), 55.755, 37.604));
 		}
 
 		[Fact]

@@ -235,6 +235,7 @@ namespace Maler
 			count += offset;
 			int i = offset;
 			int num2 = num;
+			int num4 = 0;
 			while (i < count)
 			{
 				while (num < CountByte)
@@ -250,6 +251,7 @@ namespace Maler
 						{
 							arrayStrings[i] = string.Empty;
 						}
+						num4++;
 						num++;
 						num2 = num;
 						break;
@@ -261,7 +263,7 @@ namespace Maler
 			array = null;
 			// Succeeds only if parsing ended within the last 4 bytes, which can only be round-up
 			// padding. If fewer terminators are found than count, this returns false.
-			return num >= CountByte - 4;
+			return num4 == count - offset && num >= CountByte - 4;
 		}
 
 		/// <summary>
@@ -329,6 +331,7 @@ namespace Maler
 			int num = 0;
 			int i = 0;
 			int num2 = num;
+			int num4 = 0;
 			while (i < count)
 			{
 				while (num < CountByte)
@@ -344,6 +347,7 @@ namespace Maler
 						{
 							arrayStrings[i] = string.Empty;
 						}
+						num4++;
 						num += 2;
 						num2 = num;
 						break;
@@ -353,7 +357,7 @@ namespace Maler
 				i++;
 			}
 			array = null;
-			return num >= CountByte - 4 && num <= CountByte;
+			return num4 == count && num >= CountByte - 4 && num <= CountByte;
 		}
 
 		/// <summary>
@@ -766,7 +770,7 @@ namespace Maler
 		internal bool CreationSingleObject(VectorMapAbstract H, string stringData, TypeGeoObject linePolygon, int type, string Label, string FileStreet, int mpLevel, int IntCityIdx, bool VnutrenniiPolygon, BaseLoader.FindGeoSizeMap InFindStringClass, int SpLim, int OneWay, int classofroad, List<BaseLoader.NodeSettings> NodeMalerReadIn, List<string>[] StringMass, List<string>[] AllInf, List<int>[] IntMass)
 		{
 			string[] array = stringData.Replace(" ", "").TrimEnd(new char[] { ')' }).TrimStart(new char[] { '(' }).Replace("),(", ",").Split(new char[] { ',' });
-			// The point count in the header comes from the token count, before any parsing.
+			// The point count starts from the token count and is set to the stored pairs after parsing.
 			int num = array.Length / 2;
 			double num2 = InFindStringClass.Xmax;
 			double num3 = InFindStringClass.Ymax;
@@ -821,6 +825,8 @@ namespace Maler
 						i++;
 					}
 				}
+				num = (position - H.CounterIntMassPolyline[mpLevel] - 8) / 2;
+				list[list.Count - num * 2 - 7] = num;
 				// NodeMalerReadIn must be sorted by ascending point number, because it is walked
 				// once alongside the points. Points with no node get -1. MaxNodeId tracks the
 				// largest node id seen.
@@ -904,6 +910,8 @@ namespace Maler
 				}
 				StringMass[mpLevel].Add(Label);
 				AllInf[mpLevel].Add(FileStreet);
+				num = (num15 - H.CounterIntMassPolygone[mpLevel] - 8) / 2;
+				list[list.Count - num * 2 - 7] = num;
 				H.CounterIntMassPolygone[mpLevel] = num15;
 				H.CounterStringPolygone[mpLevel]++;
 			}
@@ -951,6 +959,8 @@ namespace Maler
 				}
 				StringMass[mpLevel].Add(Label);
 				AllInf[mpLevel].Add(FileStreet);
+				num = (num19 - H.CounterIntMassPointers[mpLevel] - 8) / 2;
+				list[list.Count - num * 2 - 7] = num;
 				H.CounterIntMassPointers[mpLevel] = num19;
 				H.CounterStringPointers[mpLevel]++;
 			}
