@@ -271,9 +271,9 @@ namespace Maler
                                                 iRotate = dY < 0 ? -90 : 90;
                                             }
                                             info.jx[0].ka = iRotate;
-                                            // kb holds the squared edge length, with no square
-                                            // root. Example: dX = 10, dY = 10 gives 200.
-                                            info.jx[0].kb = dX * dX + dY * dY;
+                                            // kb holds the edge length. Example: dX = 10,
+                                            // dY = 10 gives 14.
+                                            info.jx[0].kb = (int)Math.Sqrt((double)dX * dX + (double)dY * dY);
                                             // The anchor is the left end of the edge, so the text
                                             // runs left to right along it.
                                             if (dX < 0)
@@ -524,7 +524,7 @@ namespace Maler
                                                 iRotate = dY < 0 ? -90 : 90;
                                             }
                                             info.jx[0].ka = iRotate;
-                                            info.jx[0].kb = dX * dX + dY * dY;
+                                            info.jx[0].kb = (int)Math.Sqrt((double)dX * dX + (double)dY * dY);
                                             if (dX < 0)
                                             {
                                                 info.jx[0].jy = ptShape[1].X;
