@@ -62,9 +62,9 @@ public override bool LoadGpxFileDll(string InFile)
 
          xAttrChildren = xRoot[i].ChildNodes; 
 
-         // A point is taken only if its first child is named ele and its third child is named
+         // A point is taken only if its first child is named ele and its second child is named
          // time; other points are skipped.
-         if ((xAttrChildren.Count <= 2)||(xAttrChildren[0].Name!="ele")||(xAttrChildren[2].Name!="time"))
+         if ((xAttrChildren.Count <= 1)||(xAttrChildren[0].Name!="ele")||(xAttrChildren[1].Name!="time"))
            continue;
 
         ConvertToProjection(ref xt,ref yt, 0,0, WestBound, NorthBound, VectorMapProjection.LatLonProjection); 
@@ -85,7 +85,7 @@ public override bool LoadGpxFileDll(string InFile)
 	    else
  	      Name.Add("");
 
-        St = xAttrChildren[2].InnerText;   
+        St = xAttrChildren[1].InnerText;   
    	    if (St != null && St.Length > 0) 
 	      Desc.Add("<br>" + St + "</br>");
 	    else
@@ -579,7 +579,7 @@ public override bool HKEdition(String PathFile)
             // name after a dash, with spaces turned into underscores.
             int kl=ObjectOffsets[i]-1;
 
-            if (kl<NodeCount)
+            if ((kl>=0) && (kl<NodeCount))
             {
                filename=StreetNames[kl];
 	           int t = filename.Length;
@@ -593,7 +593,7 @@ public override bool HKEdition(String PathFile)
             {
                filename="";
             }
-	        kk[i] = new FileStream(pathfile + ObjectNames[i] + filename + ".dat", FileMode.Create);
+	        kk[i] = new FileStream(Path.Combine(pathfile, ObjectNames[i] + filename + ".dat"), FileMode.Create);
          }   
          catch
          {

@@ -198,7 +198,7 @@ namespace Maler
                         // ObjectOffsets holds 1-based street indexes. When the index falls outside
                         // NodeCount, the name suffix is empty.
                         Int32 ii = ObjectOffsets[i] - 1;
-                        if (ii < NodeCount)
+                        if (ii >= 0 && ii < NodeCount)
                         {
                             lstrDrWay = StreetNames[ii];
                             if (lstrDrWay.Length > 0)
@@ -214,14 +214,13 @@ namespace Maler
                         #endregion
                         if (shifr)
                         {
-                            // The directory and the object name are concatenated with no separator
-                            // added here. The extension differs between encrypted and plain
-                            // output.
-                            f = new FileStream(lstrDirectory + ObjectNames[i] + lstrDrWay + StringTable.Get(17278), FileMode.Create);
+                            // The file lies in the directory of PathFile. The extension differs
+                            // between encrypted and plain output.
+                            f = new FileStream(Path.Combine(lstrDirectory, ObjectNames[i] + lstrDrWay + StringTable.Get(17278)), FileMode.Create);
                         }
                         else
                         {
-                            f = new FileStream(lstrDirectory + ObjectNames[i] + lstrDrWay + StringTable.Get(17289), FileMode.Create);
+                            f = new FileStream(Path.Combine(lstrDirectory, ObjectNames[i] + lstrDrWay + StringTable.Get(17289)), FileMode.Create);
                         }
                     }
                     else
