@@ -141,13 +141,12 @@ namespace Maler
                                 MValueCount++;
                                 MPathBufTmp = MResolvedTmp.Replace(';', ',') + StringTable.Get(17251);
                             }
-                            // When both lookups succeed, the second result replaces the buffer
-                            // rather than appending to it. The count still reaches 2, so no empty
-                            // field is added.
+                            // When both lookups succeed, the second result is appended to the
+                            // buffer. The count then reaches 2, so no empty field is added.
                             if ((MValueCount == 1) && TryResolvePath(GroupTexts[j][i], StringTable.Get(16886), out MResolvedTmp))
                             {
                                 MValueCount++;
-                                MPathBufTmp = MResolvedTmp.Replace(';', ',') + StringTable.Get(17251);
+                                MPathBufTmp = MPathBufTmp + MResolvedTmp.Replace(';', ',') + StringTable.Get(17251);
                             }
                             else if (StyleTexts[j][i].Length > 0)
                             {
