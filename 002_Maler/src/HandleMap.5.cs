@@ -27,6 +27,10 @@ namespace Maler
 			}
 			int offset;
 			int format=System.BitConverter.ToInt32(data,0);
+			if(length<((format==62891)?640:((format==62892)?720:840)))
+			{
+				return false;
+			}
 			if((format==62891)
 				&&(!skip))
 			{
