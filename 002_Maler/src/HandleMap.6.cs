@@ -258,9 +258,9 @@ namespace Maler
 				val2 = Math.Log(Math.Tan(val2 / 2.0 + 0.78539816339744828));
 			}
 			val2 = latitude - val2;
-			if (DefaultProjection == VectorMapProjection.Equirectangular)
+			if (DefaultProjection != VectorMapProjection.Equirectangular)
 			{
-				val2 = val2 * (StepX * 57.29577951308232);
+				val2 = val2 * ViewScale;
 			}
 			val2 *= DrawFlags;
 		}
