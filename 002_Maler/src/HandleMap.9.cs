@@ -369,7 +369,7 @@ namespace Maler {
 			value= "";
 			RawBytes.Clear();
 			for(int i= 0; i< 1023;i++) {
-				if(i+offset+1>= length)
+				if(offset+1>= length)
 					break;
 				if(RawBytes.Count%2== 0 && data[offset]== 0 && data[offset+1]== 0) {
 					offset+= 2;
@@ -388,7 +388,7 @@ namespace Maler {
 			value= "";
 			RawBytes.Clear();
 			for(int i= 0; i< 1023;i++) {
-				if(i+offset>= length)
+				if(offset>= length)
 					break;
 				if(data[offset]== 0) {
 					offset++;
@@ -409,7 +409,7 @@ namespace Maler {
 			count+= start;
 			for(int entry= start; entry< count && offset< length;entry++) {
 				for(int i= 0; i< 1022;i++) {
-					if(i+offset>= length)
+					if(offset>= length)
 						break;
 					if(data[offset]== 0) {
 						offset++;
@@ -430,7 +430,7 @@ namespace Maler {
 			RawBytes.Clear();
 			for(int entry= 0; entry< count && offset< length;entry++) {
 				for(int i= 0; i< 1022;i++) {
-					if(i+offset>= length)
+					if(offset>= length)
 						break;
 					if(data[offset]== 0) {
 						offset++;
