@@ -280,7 +280,8 @@ namespace Maler
             nLeft = (long)(nLeft * ZoomRatio); nLeft1 = (long)(nLeft1 * ZoomRatio);
             nBottom = (long)(nBottom * ZoomRatio); nBottom1 = (long)(nBottom1 * ZoomRatio);
 
-            Graphics g = Graphics.FromImage(bmp);
+            using (Graphics g = Graphics.FromImage(bmp))
+            {
             g.SmoothingMode = SmoothingMode.AntiAlias;
             g.TextRenderingHint = TextRenderingHint.AntiAlias;
             g.PixelOffsetMode = PixelOffsetMode.HighSpeed;
@@ -320,6 +321,7 @@ namespace Maler
             if (!DrawTextLayer(g, ScanLevelByZoom_real, CurrentConfigurationMap, LooadedPolygons)) return false;
             if (!DrawAreaLayer(g, ScanLevelByZoom_real, CurrentConfigurationMap, LooadedPoints)) return false;
             return true;
+            }
         }
 
         /// <summary>

@@ -1052,7 +1052,8 @@ namespace Maler
       MaxWyS = (long)(MaxWyS * temp);
 
       // Создаем канву
-      Graphics gr = Graphics.FromImage(bmp);
+      using (Graphics gr = Graphics.FromImage(bmp))
+      {
       gr.SmoothingMode = SmoothingMode.AntiAlias;
       gr.TextRenderingHint = TextRenderingHint.AntiAlias;
       gr.PixelOffsetMode = PixelOffsetMode.HighSpeed;
@@ -1117,6 +1118,7 @@ namespace Maler
       }
 
       return true;
+      }
     }
     #endregion
 
