@@ -478,7 +478,7 @@ namespace Maler
                             // NameRegions. The file is named "<city>_<region>.csv", with spaces in
                             // the region replaced by '_'.
                             IndexRegion = this.IndexSityInRegions[j] - 1;
-                            if (IndexRegion < this.CountNameRegions)
+                            if (IndexRegion >= 0 && IndexRegion < this.CountNameRegions)
                             {
                                 FileName = this.NameRegions[IndexRegion];
                                 if (FileName.Length > 0)
@@ -792,7 +792,7 @@ namespace Maler
                                 if (this.CountNameSity > 0)
                                 {
                                     int IndexRegion = this.IndexSityInRegions[j]-1;
-                                    if (IndexRegion < this.CountNameRegions)
+                                    if (IndexRegion >= 0 && IndexRegion < this.CountNameRegions)
                                     {
                                         FileName = this.NameRegions[IndexRegion];
                                         if (FileName.Length > 0)
