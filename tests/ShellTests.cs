@@ -190,6 +190,13 @@ namespace Tests
             NavigatorForm next = new NavigatorForm();
             Set(next, "dataDirectory", Get<string>(form, "dataDirectory"));
             Assert.False((bool)Call(next, "ProcessIncomingMessage", "1_0_0_abcdef"));
+
+            // The first part of a new message replaces an unfinished one with the same part total.
+            NavigatorForm other = FormWithDataFolder();
+            Assert.False((bool)Call(other, "ProcessIncomingMessage", "1_1_2_xx"));
+            Assert.False((bool)Call(other, "ProcessIncomingMessage", "0_1_2_ab"));
+            Assert.True((bool)Call(other, "ProcessIncomingMessage", "0_2_2_cd"));
+            Assert.Equal("abcd", Get<NaviApplicationBase>(other, "appHost").GetMessage());
         }
 
         [Fact]

@@ -854,7 +854,7 @@ namespace NavigatorShell
 
 					if (message._PartNumber == 1 || pending == null)
 					{
-						FileStream output = new FileStream(partPath, FileMode.CreateNew);
+						FileStream output = new FileStream(partPath, FileMode.Create);
 						serializer.Serialize(output, message);
 						output.Close();
 					}
