@@ -142,7 +142,15 @@ namespace Tests
             module.LoadChpArray(new[] { zone });
             Bitmap after = Render();
             Assert.True(CountPixels(after, c => c.R > 200 && c.G < 60 && c.B < 60) > red + 50);
-            Assert.True(CountPixels(after, c => c.B > 200 && c.R < 60 && c.G < 60) > 20);
+            int blue = CountPixels(after, c => c.B > 200 && c.R < 60 && c.G < 60);
+            Assert.True(blue > 20);
+
+            // A zone whose centre lies just past the left edge shows the part that is on screen.
+            GroupCheckPoint edge = new GroupCheckPoint(1, 0, "edge", Color.FromArgb(255, 0, 0, 255));
+            edge.ExternalPoint[0] = new CheckPoint(1, 30);
+            edge.ExternalPoint[0].MassLatLon[0] = ScreenToGeo(-10, 120);
+            module.LoadChpArray(new[] { zone, edge });
+            Assert.True(CountPixels(Render(), c => c.B > 200 && c.R < 60 && c.G < 60) > blue + 20);
         }
 
         [Fact]

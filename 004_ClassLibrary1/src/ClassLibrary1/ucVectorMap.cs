@@ -2470,10 +2470,10 @@ namespace ClassLibrary1
         float csizeres = (float)Math.Abs(valuePD0.Latitude - valuePD1.Latitude);
         float centerxres = (float)valuePD1.Longitude - csizeres;
         float centeryres = (float)valuePD1.Latitude - csizeres;
-        minxres = (int)(centerxres - csizeres);
-        minyres = (int)(centeryres - csizeres);
-        maxxres = (int)(centerxres + csizeres);
-        maxyres = (int)(centeryres + csizeres);
+        minxres = (int)((float)valuePD1.Longitude - csizeres);
+        minyres = (int)((float)valuePD1.Latitude - csizeres);
+        maxxres = (int)((float)valuePD1.Longitude + csizeres);
+        maxyres = (int)((float)valuePD1.Latitude + csizeres);
         // происходит вывод на экран
         if (maxyres > 0 &&            // верх экрана
             maxxres > 0 &&            // левая часть экрана
@@ -2673,7 +2673,7 @@ namespace ClassLibrary1
         // build failed without cancellation, the button stays disabled.
         if (exitapplication == false && (graf != null || generateeventnull.WaitOne(0)))
         {
-          this.Invoke(new System.EventHandler(EnableRouteButton));
+          this.BeginInvoke(new System.EventHandler(EnableRouteButton));
         }
       }
       catch
