@@ -7,7 +7,7 @@ using System.Globalization;
 using App.Loader;
 
 namespace Maler {
-	public class HandleMap : HandleMapAbstract {
+	public partial class HandleMap : HandleMapAbstract {
 		internal override bool LoadMapData(string coordinates, TypeTheObject objectType, int typeCode, string label, string name, int layer, int level, bool marked, GeoBounds bounds, int firstFlag, int secondFlag, int thirdFlag, List<MapLabel> labels, List<string>[] labelLists, List<string>[] nameLists, List<int>[] dataLists) {
 			string cleaned = coordinates.Replace(StringTable.gu(17298),"").Replace(StringTable.gu(17301),"").Replace(StringTable.gu(17304),"");
 			string[] parts;

@@ -5,7 +5,7 @@ using App.Loader;
 
 namespace Maler
 {
-    public class HandleMap : HandleMapAbstract
+    public partial class HandleMap : HandleMapAbstract
     {
         public override bool MapMatchingAlgorithm(global::Maler.PointDouble[] Track, double deviation, global::Maler.SettingsForMaps CurrentConfigurationMap)
         {

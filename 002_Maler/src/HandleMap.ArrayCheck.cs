@@ -3,7 +3,7 @@ using App.Loader;
 
 namespace Maler
 {
-  public class HandleMap : HandleMapAbstract
+  public partial class HandleMap : HandleMapAbstract
   {
 	  /// <summary>
 	  /// Derives the view's scale and projection factors from DrawFlags, CenterLongitude and

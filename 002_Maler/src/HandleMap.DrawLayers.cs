@@ -6,7 +6,7 @@ using App.Loader;
 
 namespace Maler
 {
-    public class HandleMap : HandleMapAbstract
+    public partial class HandleMap : HandleMapAbstract
     {
         /// <summary>
         /// Поиск и отображение полигонов слоя карты, подготовка подписей

@@ -5,7 +5,7 @@ using Maler;
 
 namespace Maler
 {
-    public class HandleMap : HandleMapAbstract
+    public partial class HandleMap : HandleMapAbstract
     {
         /// <summary>
         /// Метод FunctionSelectingObjects сравнивает координаты объектов карты и координату курсов мыши.

@@ -7,7 +7,7 @@ using System.Threading;
 using App.Loader;
 namespace Maler
 {
-    public class HandleMap : HandleMapAbstract
+    public partial class HandleMap : HandleMapAbstract
     {
         #region обработка карт
         /// <summary>
