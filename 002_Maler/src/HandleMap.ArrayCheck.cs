@@ -14,7 +14,7 @@ namespace Maler
 	  {
 		  StepY = DrawFlags / 10000000.0 * 282.2157;
 		  OffsetX = StepY / 282.2157;
-		  StepX = Math.Cos(CenterLongitude * 3.1415926535897931 / 180.0);
+		  StepX = Math.Cos(CenterLongitude * Math.PI / 180.0);
 		  // An ADistance of 1.0 or less replaces the cosine of the centre longitude as the
 		  // horizontal factor; larger values leave the cosine in place.
 		  if (ADistance <= 1.0)
@@ -22,15 +22,15 @@ namespace Maler
 			  StepX = ADistance;
 		  }
 		  OffsetY = DrawFlags * StepX;
-		  ViewWest = StepY / 3.1415926535897931;
-		  ViewNorth = NorthBound * 3.1415926535897931 / 180.0;
+		  ViewWest = StepY / Math.PI;
+		  ViewNorth = NorthBound * Math.PI / 180.0;
 		  // Mercator-style northing: ln(tan(lat/2 + pi/4)). At NorthBound 0 this gives
 		  // ln(tan(pi/4)) = 0.
-		  ViewNorth = Math.Log(Math.Tan(ViewNorth / 2.0 + 0.78539816339744828));
-		  ViewEast = NorthBound * 3.1415926535897931 / 180.0;
+		  ViewNorth = Math.Log(Math.Tan(ViewNorth / 2.0 + QuarterPi));
+		  ViewEast = NorthBound * Math.PI / 180.0;
 		  ViewEast = ScaleDistance(Math.Sin(ViewEast)) - PaletteInfoArray.ExtentWest * ScaleDistance(PaletteInfoArray.ExtentWest * Math.Sin(ViewEast));
-		  ViewSouth = OffsetY * 180.0 / 3.1415926535897931;
-		  ViewScale = StepX * 180.0 / 3.1415926535897931;
+		  ViewSouth = OffsetY * 180.0 / Math.PI;
+		  ViewScale = StepX * 180.0 / Math.PI;
 		  return true;
 	  }
 

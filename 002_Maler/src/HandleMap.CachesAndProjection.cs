@@ -215,17 +215,17 @@ namespace Maler
 				{
 				case VectorMapProjection.Maercator:
 					// Degrees to radians, then ln(tan(pi/4 + phi/2)), the Mercator Y ordinate.
-					latitude *= 0.017453292519943295;
-					latitude = Math.Log(Math.Tan(latitude / 2.0 + 0.78539816339744828));
-					val2 = val2 * 0.017453292519943295;
-					val2 = Math.Log(Math.Tan(val2 / 2.0 + 0.78539816339744828));
+					latitude *= DegToRad;
+					latitude = Math.Log(Math.Tan(latitude / 2.0 + QuarterPi));
+					val2 = val2 * DegToRad;
+					val2 = Math.Log(Math.Tan(val2 / 2.0 + QuarterPi));
 					break;
 				case VectorMapProjection.Sinusoidal:
-					latitude *= 0.017453292519943295;
+					latitude *= DegToRad;
 					// Isometric latitude on an ellipsoid, with ExtentWest in the role of
 					// eccentricity.
 					latitude = ScaleDistance(Math.Sin(latitude)) - PaletteInfoArray.ExtentWest * ScaleDistance(PaletteInfoArray.ExtentWest * Math.Sin(latitude));
-					val2 = val2 * 0.017453292519943295;
+					val2 = val2 * DegToRad;
 					val2 = ScaleDistance(Math.Sin(val2)) - PaletteInfoArray.ExtentWest * ScaleDistance(PaletteInfoArray.ExtentWest * Math.Sin(val2));
 					break;
 				}
@@ -234,7 +234,7 @@ namespace Maler
 				val2 = latitude - val2;
 				if (MeinProjection == VectorMapProjection.Equirectangular)
 				{
-					val2 = val2 * (EmpriseX * 57.29577951308232);
+					val2 = val2 * (EmpriseX * RadToDeg);
 				}
 				val2 *= signe;
 				return;
@@ -247,15 +247,15 @@ namespace Maler
 				if (vectorMapProjection == VectorMapProjection.Sinusoidal)
 				{
 					latitude = ViewEast;
-					val2 = val2 * 0.017453292519943295;
+					val2 = val2 * DegToRad;
 					val2 = ScaleDistance(Math.Sin(val2)) - PaletteInfoArray.ExtentWest * ScaleDistance(PaletteInfoArray.ExtentWest * Math.Sin(val2));
 				}
 			}
 			else
 			{
 				latitude = ViewNorth;
-				val2 = val2 * 0.017453292519943295;
-				val2 = Math.Log(Math.Tan(val2 / 2.0 + 0.78539816339744828));
+				val2 = val2 * DegToRad;
+				val2 = Math.Log(Math.Tan(val2 / 2.0 + QuarterPi));
 			}
 			val2 = latitude - val2;
 			if (DefaultProjection != VectorMapProjection.Equirectangular)
@@ -346,7 +346,7 @@ namespace Maler
 		/// </summary>
 		internal override HitResult BuildTileInfo(double pointX, double pointY, int offset, int vertexCount, int[] data, SettingsForMaps settings)
 		{
-			double scale = StepY / (settings.MeinZoom * 3.141592653589793);
+			double scale = StepY / (settings.MeinZoom * Math.PI);
 			bool flag = false;
 			int current = 0;
 			int next = 1;
@@ -394,7 +394,7 @@ namespace Maler
 				val2 = val2 / ViewScale;
 				val2 = ViewNorth - val2;
 				val2 = Math.Atan(Math.Sinh(val2));
-				val2 = val2 * 57.29577951308232;
+				val2 = val2 * RadToDeg;
 				break;
 			case VectorMapProjection.Sinusoidal:
 				{
@@ -404,7 +404,7 @@ namespace Maler
 					// series to recover geodetic latitude.
 					double conformal = 2.0 * Math.Atan(Math.Exp(val2)) - 1.5707963267948966;
 					val2 = conformal + PaletteInfoArray.OffsetY * Math.Sin(2.0 * conformal) + PaletteInfoArray.MinLatitude * Math.Sin(4.0 * conformal) + PaletteInfoArray.MaxLatitude * Math.Sin(6.0 * conformal) + PaletteInfoArray.MinLongitude * Math.Sin(8.0 * conformal);
-					val2 = val2 * 57.29577951308232;
+					val2 = val2 * RadToDeg;
 					break;
 				}
 			}

@@ -169,15 +169,15 @@ public override bool MapsAddFunc(HandleMap NewH)
     double TempMaxLat = (NorthBound > NewH.NorthBound ? NorthBound : NewH.NorthBound);
 
     // Найти новый масштаб по размеру минимального и максимального коэффициентов.
-    double TempF = Math.Cos((TempMaxLat + TempMinLat) * 3.141592653589793 / (180 * 2));
+    double TempF = Math.Cos((TempMaxLat + TempMinLat) * Math.PI / (180 * 2));
     int Newiscalempp;
     double x = (TempMaxLon - TempMinLon) * TempF;
     double y = TempMaxLat - TempMinLat;
 
     // y1 is the Mercator height between the bounds, converted back to degrees and scaled like x;
     // the larger of the two heights is used.
-    double y1 = System.Math.Log(System.Math.Tan(TempMaxLat * 0.017453292519943295 / 2.0 + 0.7853981633974483)) - System.Math.Log(System.Math.Tan(TempMinLat * 0.017453292519943295 / 2.0 + 0.7853981633974483));
-    y1 *= TempF * 57.29577951308232;
+    double y1 = System.Math.Log(System.Math.Tan(TempMaxLat * DegToRad / 2.0 + QuarterPi)) - System.Math.Log(System.Math.Tan(TempMinLat * DegToRad / 2.0 + QuarterPi));
+    y1 *= TempF * RadToDeg;
 
     if (y1 > y) y = y1;
     // The scale fits the widest side into int.MaxValue: a side of 2 degrees gives 2147483647 / 2 =
