@@ -6,7 +6,7 @@ namespace Maler
   public partial class HandleMap : HandleMapAbstract
   {
 	  /// <summary>
-	  /// Derives the view's scale and projection factors from DrawFlags, CenterLongitude and
+	  /// Derives the view's scale and projection factors from DrawFlags, CenterLatitude and
 	  /// NorthBound; ADistance is unused unless it is at most 1.0. Always returns true, so callers
 	  /// cannot detect a bad input here.
 	  /// </summary>
@@ -14,8 +14,8 @@ namespace Maler
 	  {
 		  StepY = DrawFlags / 10000000.0 * 282.2157;
 		  OffsetX = StepY / 282.2157;
-		  StepX = Math.Cos(CenterLongitude * Math.PI / 180.0);
-		  // An ADistance of 1.0 or less replaces the cosine of the centre longitude as the
+		  StepX = Math.Cos(CenterLatitude * Math.PI / 180.0);
+		  // An ADistance of 1.0 or less replaces the cosine of the centre latitude as the
 		  // horizontal factor; larger values leave the cosine in place.
 		  if (ADistance <= 1.0)
 		  {

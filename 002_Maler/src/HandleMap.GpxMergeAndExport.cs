@@ -204,8 +204,8 @@ public override bool MapsAddFunc(HandleMap NewH)
     SouthBound = TempMinLat;
     EastBound = TempMaxLon;
     NorthBound = TempMaxLat;
-    CenterLatitude = (TempMaxLon + TempMinLon) / 2;
-    CenterLongitude = (TempMaxLat + TempMinLat) / 2;
+    CenterLongitude = (TempMaxLon + TempMinLon) / 2;
+    CenterLatitude = (TempMaxLat + TempMinLat) / 2;
 
     if (MaxZoomLevel < NewH.MaxZoomLevel) MaxZoomLevel = NewH.MaxZoomLevel;
     if (MinZoomLevel > NewH.MinZoomLevel) MinZoomLevel = NewH.MinZoomLevel;

@@ -62,9 +62,9 @@ namespace Maler
 				offset+=4;
 				SouthBound=((double)System.BitConverter.ToInt32(data,offset))/10000000.0;
 				offset+=4;
-				CenterLatitude=((double)System.BitConverter.ToInt32(data,offset))/10000000.0;
-				offset+=4;
 				CenterLongitude=((double)System.BitConverter.ToInt32(data,offset))/10000000.0;
+				offset+=4;
+				CenterLatitude=((double)System.BitConverter.ToInt32(data,offset))/10000000.0;
 				offset+=4;
 				int indexCount=System.BitConverter.ToInt32(data,offset);
 				offset+=4;
@@ -187,9 +187,9 @@ namespace Maler
 				offset+=4;
 				SouthBound=((double)System.BitConverter.ToInt32(data,offset))/10000000.0;
 				offset+=4;
-				CenterLatitude=((double)System.BitConverter.ToInt32(data,offset))/10000000.0;
-				offset+=4;
 				CenterLongitude=((double)System.BitConverter.ToInt32(data,offset))/10000000.0;
+				offset+=4;
+				CenterLatitude=((double)System.BitConverter.ToInt32(data,offset))/10000000.0;
 				offset+=4;
 				int indexCount=System.BitConverter.ToInt32(data,offset);
 				offset+=4;
@@ -324,9 +324,9 @@ namespace Maler
 				offset+=4;
 				SouthBound=((double)System.BitConverter.ToInt32(data,offset))/10000000.0;
 				offset+=4;
-				CenterLatitude=((double)System.BitConverter.ToInt32(data,offset))/10000000.0;
-				offset+=4;
 				CenterLongitude=((double)System.BitConverter.ToInt32(data,offset))/10000000.0;
+				offset+=4;
+				CenterLatitude=((double)System.BitConverter.ToInt32(data,offset))/10000000.0;
 				offset+=4;
 				int indexCount=System.BitConverter.ToInt32(data,offset);
 				offset+=4;
@@ -445,9 +445,9 @@ namespace Maler
 				offset+=4;
 				SouthBound=((double)System.BitConverter.ToInt32(data,offset))/10000000.0;
 				offset+=4;
-				CenterLatitude=((double)System.BitConverter.ToInt32(data,offset))/10000000.0;
-				offset+=4;
 				CenterLongitude=((double)System.BitConverter.ToInt32(data,offset))/10000000.0;
+				offset+=4;
+				CenterLatitude=((double)System.BitConverter.ToInt32(data,offset))/10000000.0;
 				offset+=4;
 				int indexCount=System.BitConverter.ToInt32(data,offset);
 				offset+=4;

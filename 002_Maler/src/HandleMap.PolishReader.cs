@@ -309,13 +309,13 @@ namespace Maler
             this.WestBound = bounds.ik;
             this.SouthBound = bounds.il;
             // The centres are the midpoints of opposite bounds, taken in degrees.
-            this.CenterLatitude = (this.EastBound + this.WestBound) / 2.0;
-            this.CenterLongitude = (this.NorthBound + this.SouthBound) / 2.0;
+            this.CenterLongitude = (this.EastBound + this.WestBound) / 2.0;
+            this.CenterLatitude = (this.NorthBound + this.SouthBound) / 2.0;
             // StepX is the cosine of the centre latitude. It shrinks east-west degrees to match
             // north-south ones, as width does just below.
-            this.StepX = Math.Cos(this.CenterLongitude * Math.PI / 180.0);
+            this.StepX = Math.Cos(this.CenterLatitude * Math.PI / 180.0);
             double width = this.EastBound - this.WestBound;
-            width *= Math.Cos(this.CenterLongitude * Math.PI / 180.0);
+            width *= Math.Cos(this.CenterLatitude * Math.PI / 180.0);
             double height = this.NorthBound - this.SouthBound;
             // This is the Mercator stretch, ln(tan(lat/2 + 45°)), between the north and south
             // bounds, scaled back to degrees at the centre latitude. For example, with bounds of
@@ -323,13 +323,13 @@ namespace Maler
             // against a plain span of 60.
             double mercatorHeight = Math.Log(Math.Tan(this.NorthBound * Math.PI / 360.0 + QuarterPi));
             mercatorHeight -= Math.Log(Math.Tan(this.SouthBound * Math.PI / 360.0 + QuarterPi));
-            mercatorHeight *= Math.Cos(this.CenterLongitude * Math.PI / 180.0) * 180.0 / Math.PI;
+            mercatorHeight *= Math.Cos(this.CenterLatitude * Math.PI / 180.0) * 180.0 / Math.PI;
             // This is the same height measured through ScaleDistance with the
             // PaletteInfoArray.ExtentWest factor, and it is scaled the same way as the Mercator
             // value.
             double ellipsoidHeight = this.ScaleDistance(Math.Sin(this.NorthBound * Math.PI / 180.0)) - PaletteInfoArray.ExtentWest * this.ScaleDistance(PaletteInfoArray.ExtentWest * Math.Sin(this.NorthBound * Math.PI / 180.0));
             ellipsoidHeight -= this.ScaleDistance(Math.Sin(this.SouthBound * Math.PI / 180.0)) - PaletteInfoArray.ExtentWest * this.ScaleDistance(PaletteInfoArray.ExtentWest * Math.Sin(this.SouthBound * Math.PI / 180.0));
-            ellipsoidHeight *= Math.Cos(this.CenterLongitude * Math.PI / 180.0) * 180.0 / Math.PI;
+            ellipsoidHeight *= Math.Cos(this.CenterLatitude * Math.PI / 180.0) * 180.0 / Math.PI;
             // The height used for scaling is the largest of the plain, Mercator and ScaleDistance
             // spans, so the scale fits the most stretched of them.
             if (mercatorHeight > height)

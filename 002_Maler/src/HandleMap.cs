@@ -134,8 +134,8 @@ namespace Maler
             gMapArrayParams[i] = Convert.ToInt32(NorthBound * 10000000); i++;
             gMapArrayParams[i] = Convert.ToInt32(WestBound * 10000000); i++;
             gMapArrayParams[i] = Convert.ToInt32(SouthBound * 10000000); i++;
-            gMapArrayParams[i] = Convert.ToInt32(CenterLatitude * 10000000); i++;
             gMapArrayParams[i] = Convert.ToInt32(CenterLongitude * 10000000); i++;
+            gMapArrayParams[i] = Convert.ToInt32(CenterLatitude * 10000000); i++;
 
             // This slot holds only the sum of the first entry of each of the three tables.
             gMapArrayParams[i] = LayerCounts[0] + LayerOffsets[0] + LayerSizes[0]; i++;
