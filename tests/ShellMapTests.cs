@@ -78,7 +78,7 @@ namespace Tests
         static GroupCheckPoint[] HandPoints(NavigatorForm form)
         {
             GroupCheckPoint[] points = null;
-            Assert.True(ResourceKeys.af(TownPoints, ref points));
+            Assert.True(ResourceKeys.ReadCheckPoints(TownPoints, ref points));
             Assert.True(Get<NaviApplicationBase>(form, "appHost").LoadNewChpArray(points));
             return points;
         }
@@ -92,7 +92,7 @@ namespace Tests
             {
                 GroupCheckPoint[] points = HandPoints(form);
                 GroupTrackData[] tracks = null;
-                ResourceKeys.ad(Path.Combine(Data, "shell_track1.ttn"), ref tracks);
+                ResourceKeys.ReadTrack(Path.Combine(Data, "shell_track1.ttn"), ref tracks);
                 Set(form, "trackGroups", tracks);
                 Get<BarCheckItem>(form, "showTrackItem").Checked = true;
                 // The user picks the map in the open dialog.

@@ -94,7 +94,7 @@ namespace Tests
         {
             NavigatorForm form = new NavigatorForm();
             GroupCheckPoint[] points = null;
-            Assert.True(ResourceKeys.af(Chp, ref points));
+            Assert.True(ResourceKeys.ReadCheckPoints(Chp, ref points));
             Assert.True(Get<NaviApplicationBase>(form, "appHost").LoadNewChpArray(points));
             TreeList tree = Get<TreeList>(form, "checkPointsTree");
             RepositoryItemButtonEdit buttons = Get<RepositoryItemButtonEdit>(form, "checkPointButtonEdit");
@@ -115,8 +115,8 @@ namespace Tests
         {
             NavigatorForm form = new NavigatorForm();
             GroupTrackData[] tracks = null;
-            ResourceKeys.ad(Path.Combine(Data, "shell_track1.ttn"), ref tracks);
-            ResourceKeys.ad(Path.Combine(Data, "shell_track2.ttm"), ref tracks);
+            ResourceKeys.ReadTrack(Path.Combine(Data, "shell_track1.ttn"), ref tracks);
+            ResourceKeys.ReadTrack(Path.Combine(Data, "shell_track2.ttm"), ref tracks);
             Set(form, "trackGroups", tracks);
             TreeList tree = Get<TreeList>(form, "tracksTree");
             tree.DataSource = tracks;
@@ -213,7 +213,7 @@ namespace Tests
         public void CheckPointFileGivesZonesCentresAndColours()
         {
             GroupCheckPoint[] points = null;
-            Assert.True(ResourceKeys.af(Chp, ref points));
+            Assert.True(ResourceKeys.ReadCheckPoints(Chp, ref points));
             Assert.Equal(new[] { true, true, false }, points.Select(g => g.Checked));
             Assert.Equal(255, points[1].color.A);
             Assert.Equal(255, points[1].color.G);
@@ -240,7 +240,7 @@ namespace Tests
                 File.WriteAllText(path = Path.GetTempFileName(), text);
             GroupCheckPoint[] points = new GroupCheckPoint[0];
             GroupCheckPoint[] before = points;
-            Assert.False(ResourceKeys.af(path, ref points));
+            Assert.False(ResourceKeys.ReadCheckPoints(path, ref points));
             Assert.Same(before, points);
         }
 
@@ -253,10 +253,10 @@ namespace Tests
                 new TheTrackData(55.2, 37.3) { TrackBreak = true }
             };
             string path = Path.Combine(Path.GetTempPath(), "shelltests-" + Guid.NewGuid().ToString("N") + ".ttn");
-            Assert.True(ResourceKeys.ag(path, track));
+            Assert.True(ResourceKeys.WriteTrack(path, track));
             GroupTrackData[] groups = null;
-            ResourceKeys.ad(Path.Combine(Data, "shell_track2.ttm"), ref groups);
-            ResourceKeys.ad(path, ref groups);
+            ResourceKeys.ReadTrack(Path.Combine(Data, "shell_track2.ttm"), ref groups);
+            ResourceKeys.ReadTrack(path, ref groups);
             GroupTrackData read = groups[1];
             Assert.Equal(path, read.FullPath);
             Assert.Equal(Path.GetFileName(path), read.NameFile);
@@ -272,9 +272,9 @@ namespace Tests
             string path = Path.GetTempFileName();
             File.WriteAllText(path, "55.1;37.1;2024-05-01T10:15:30;0;0;0\n55.2;37.2;yesterday;0;0;0\n");
             GroupTrackData[] groups = null;
-            Assert.False(ResourceKeys.ad(path, ref groups));
+            Assert.False(ResourceKeys.ReadTrack(path, ref groups));
             Assert.Null(groups);
-            Assert.False(ResourceKeys.ag(Path.Combine(Data, "missing", "x.ttn"), new List<TheTrackData>()));
+            Assert.False(ResourceKeys.WriteTrack(Path.Combine(Data, "missing", "x.ttn"), new List<TheTrackData>()));
         }
 
         [Fact]

@@ -7,7 +7,7 @@ namespace NavigatorShell
 			/// <summary>
 			/// Discrete input number index of the third field: '1' is on, any other character off.
 			/// </summary>
-			public bool ju(int index)
+			public bool IsDiscreteInputOn(int index)
 			{
 				return Parts[2][index] == '1';
 			}

@@ -166,13 +166,13 @@ namespace NavigatorShell
 			{
 				openChpDialog.FileName = settings.OpenChpFile;
 				openChpDialog.InitialDirectory = Path.GetDirectoryName(settings.OpenChpFile);
-				ResourceKeys.af(settings.OpenChpFile, ref checkPoints);
+				ResourceKeys.ReadCheckPoints(settings.OpenChpFile, ref checkPoints);
 				checkPointsTree.DataSource = checkPoints;
 			}
 
 			for (int i = 0; i < settings.listpathtrack.Count; i++)
 			{
-				ResourceKeys.ad(settings.listpathtrack[i], ref trackGroups);
+				ResourceKeys.ReadTrack(settings.listpathtrack[i], ref trackGroups);
 				openTrackDialog.FileName = settings.listpathtrack[i];
 				openTrackDialog.InitialDirectory = Path.GetDirectoryName(settings.listpathtrack[i]);
 			}
@@ -219,7 +219,7 @@ namespace NavigatorShell
 			if (openChpDialog.ShowDialog() != DialogResult.OK)
 				return;
 			// On a false result the current points, tree and maps are left unchanged.
-			if (!ResourceKeys.af(openChpDialog.FileName, ref checkPoints))
+			if (!ResourceKeys.ReadCheckPoints(openChpDialog.FileName, ref checkPoints))
 				return;
 			for (int i = 0; i < mapWindows.Length; i++)
 			{
@@ -298,7 +298,7 @@ namespace NavigatorShell
 				return;
 			string folder = Path.GetDirectoryName(openTrackDialog.FileName);
 			for (int i = 0; i < openTrackDialog.SafeFileNames.Length; i++)
-				ResourceKeys.ad(Path.Combine(folder, openTrackDialog.SafeFileNames[i]), ref trackGroups);
+				ResourceKeys.ReadTrack(Path.Combine(folder, openTrackDialog.SafeFileNames[i]), ref trackGroups);
 			tracksTree.DataSource = trackGroups;
 			if (!showTrackItem.Checked)
 				return;
@@ -327,7 +327,7 @@ namespace NavigatorShell
 			if (recordedTrack.Count <= 0)
 				return;
 			if (saveTrackDialog.ShowDialog() == DialogResult.OK)
-				ResourceKeys.ag(saveTrackDialog.FileName, recordedTrack);
+				ResourceKeys.WriteTrack(saveTrackDialog.FileName, recordedTrack);
 		}
 
 		private void ShowTrackItemCheckedChanged(object sender, ItemClickEventArgs e)
@@ -730,7 +730,7 @@ namespace NavigatorShell
 						state = new StateDeviceAG();
 						state.SerialDevice = serial;
 						// One discrete input is produced per character of the third field.
-						state.DiscreteInputs = Enumerable.Range(0, fields.Parts[2].Length).Select(new Func<int, bool>(fields.ju)).ToArray();
+						state.DiscreteInputs = Enumerable.Range(0, fields.Parts[2].Length).Select(new Func<int, bool>(fields.IsDiscreteInputOn)).ToArray();
 						List<int> values = new List<int>();
 						int index = 4;
 						for (; index < fields.Parts.Length; index++)

@@ -34,7 +34,7 @@ namespace NavigatorShell
 		/// Replaces the check points with those of the file. On any failure it returns false and
 		/// leaves the array as it was; it never throws.
 		/// </summary>
-		internal static bool af(string path, ref GroupCheckPoint[] groups)
+		internal static bool ReadCheckPoints(string path, ref GroupCheckPoint[] groups)
 		{
 			try
 			{
@@ -98,7 +98,7 @@ namespace NavigatorShell
 		/// Adds the track of the file as one more shown group. A file that cannot be read adds
 		/// nothing and returns false.
 		/// </summary>
-		internal static bool ad(string path, ref GroupTrackData[] groups)
+		internal static bool ReadTrack(string path, ref GroupTrackData[] groups)
 		{
 			try
 			{
@@ -130,9 +130,9 @@ namespace NavigatorShell
 		}
 
 		/// <summary>
-		/// Writes the recorded track in the form ad reads; false when the file cannot be written.
+		/// Writes the recorded track in the form ReadTrack reads; false when the file cannot be written.
 		/// </summary>
-		internal static bool ag(string path, List<TheTrackData> track)
+		internal static bool WriteTrack(string path, List<TheTrackData> track)
 		{
 			try
 			{
