@@ -61,54 +61,55 @@ namespace Maler
 
 		internal  PaletteInfo(  
 						int _Code, 
-						uint _pText,
-						uint _pPointer,
-						int _pMin,
-						int _pMax,
-						DashStyle _pArrow1,
-						DashStyle _pArrow2,
-						int _pLine, 
-						bool _pPoint,
-						byte _pArrow,
-						bool _pShare,
-						int _pMissSegm,
-						int _SplitType,
+						uint _Color,
+						uint _TooColor,
+						int _ZoomText,
+						int _ZoomType,
+						DashStyle _TypeLine,
+						DashStyle _TooTypeLine,
+						int _Width, 
+						bool _YesNo,
+						byte _LayerPriority,
+						bool _UseSlopeCenter,
+						int _WidthToo,
+						int _Weight,
 						bool _Italic,
 						bool _Underline,
 						bool _Bold,
-						uint _Fill,
-						int _Laying,
-						Bitmap _Pic,
-						string _Descript
+						uint _FontColor,
+						int _Offset,
+						Bitmap _ImagePoi,
+						string _Label
 			)
 		{
-			if (_pMin<_pMax) _pMin = _pMax;
+			// A label is never shown at a zoom where its object is not drawn.
+			if (_ZoomText<_ZoomType) _ZoomText = _ZoomType;
 
 			Code = _Code; 
 			// The unchecked cast keeps all 32 bits, so the top byte becomes alpha: 0xFF0000FF
 			// gives opaque blue, while a value below 0x01000000 gives a fully transparent colour.
-			Color = Color.FromArgb((int)_pText);
-			TooColor = Color.FromArgb((int)_pPointer);
-			ZoomText = _pMin;
-			ZoomType = _pMax;
-			TypeLine = _pArrow1;
-			TooTypeLine = _pArrow2;
-			Width = _pLine;
-			YesNo = _pPoint;
+			Color = Color.FromArgb((int)_Color);
+			TooColor = Color.FromArgb((int)_TooColor);
+			ZoomText = _ZoomText;
+			ZoomType = _ZoomType;
+			TypeLine = _TypeLine;
+			TooTypeLine = _TooTypeLine;
+			Width = _Width;
+			YesNo = _YesNo;
 			// A byte keeps LayerPriority within 0 to 255.
-			LayerPriority = _pArrow;
-			UseSlopeCenter = _pShare;
-			WidthToo = _pMissSegm;
-			Weight = _SplitType;
+			LayerPriority = _LayerPriority;
+			UseSlopeCenter = _UseSlopeCenter;
+			WidthToo = _WidthToo;
+			Weight = _Weight;
 			IsBold = _Bold;
 			IsItalic = _Italic;
 			IsUnderlined = _Underline;
-			FontColor = Color.FromArgb((int)_Fill);
+			FontColor = Color.FromArgb((int)_FontColor);
 			// Values of 3 or more collapse to 0; lower values, negatives included, are kept, so 5
 			// becomes 0 and 2 stays 2.
-			Offset = _Laying >=3? 0 : _Laying;
-			ImagePoi = _Pic;
-			Label = _Descript;
+			Offset = _Offset >=3? 0 : _Offset;
+			ImagePoi = _ImagePoi;
+			Label = _Label;
 
 			// Flags are OR'ed onto Regular, so all three set gives Bold | Italic | Underline.
 			if (IsItalic) TextStyle|=FontStyle.Italic;
