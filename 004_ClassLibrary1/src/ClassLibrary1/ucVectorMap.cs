@@ -2468,8 +2468,8 @@ namespace ClassLibrary1
         bool resl2 = oMPMapInfo.GeoToScreen(valuePD2, valuePD0, settingsmap);
         // окружность, то имеет одну точку
         float csizeres = (float)Math.Abs(valuePD0.Latitude - valuePD1.Latitude);
-        float centerxres = (float)valuePD1.Longitude - csizeres;
-        float centeryres = (float)valuePD1.Latitude - csizeres;
+        float leftxres = (float)valuePD1.Longitude - csizeres;
+        float topyres = (float)valuePD1.Latitude - csizeres;
         minxres = (int)((float)valuePD1.Longitude - csizeres);
         minyres = (int)((float)valuePD1.Latitude - csizeres);
         maxxres = (int)((float)valuePD1.Longitude + csizeres);
@@ -2485,9 +2485,9 @@ namespace ClassLibrary1
           // The circle is added to the path and the diameter is passed to AddEllipse, so the value
           // is doubled here.
           csizeres = csizeres * 2.0f;
-          graf.AddEllipse(centerxres, centeryres, csizeres, csizeres);
+          graf.AddEllipse(leftxres, topyres, csizeres, csizeres);
           // отображаем кружочек
-          grapMap.DrawEllipse(penmy, centerxres, centeryres, csizeres, csizeres);
+          grapMap.DrawEllipse(penmy, leftxres, topyres, csizeres, csizeres);
           // расчет размера надписи, для вывода
           if (stringsizeres != System.Drawing.SizeF.Empty)
           {
