@@ -922,7 +922,7 @@ namespace ClassLibrary1
         ssettingsformaps.abortDrawEvent = null;
 
         ssettingsformaps.SetSettingsSelect(settingsselect);
-        bool resulte = oMPMapInfo.SetParameters(ssettingsformaps);
+        oMPMapInfo.SetParameters(ssettingsformaps);
 
         bool resultsel = oMPMapInfo.FunctionSelectingObjects(this.Width, this.Height, e.X, e.Y, out str, 
                                                              ssettingsformaps);
@@ -988,7 +988,7 @@ namespace ClassLibrary1
 
       PointDouble valueL = new PointDouble();
 
-      bool resultin = oMPMapInfo.ScreenToGeo(valueL, valueP, ssettingsformaps);
+      oMPMapInfo.ScreenToGeo(valueL, valueP, ssettingsformaps);
       // A third click starts a new pair. A full pair is discarded before the new start point is
       // taken.
       if (GHPointsBeginEnd.Count >= 2)
@@ -1233,7 +1233,7 @@ namespace ClassLibrary1
       DialogResult result = saveFileDialog1.ShowDialog(this);
       if (result == DialogResult.OK)
       {
-        bool resultsave = BaseLoader.LoaderByFileName(mapFilePath).SaveMap(oMPMapInfo, saveFileDialog1.FileName, graf, "", false);
+        BaseLoader.LoaderByFileName(mapFilePath).SaveMap(oMPMapInfo, saveFileDialog1.FileName, graf, "", false);
       }
     }
 
@@ -1366,7 +1366,7 @@ namespace ClassLibrary1
         valPD[1].Longitude = longitude;
         // Whatever the matcher returns, the call reports true once matching is enabled, and the
         // position becomes the possibly moved valPD[1].
-        string resul = oMPMapInfo.MapMatchingAlgorithmNoFilterCrossing(valPD, devmapm, false, settingsformaps);
+        oMPMapInfo.MapMatchingAlgorithmNoFilterCrossing(valPD, devmapm, false, settingsformaps);
         latitude = valPD[1].Latitude;
         longitude = valPD[1].Longitude;
         return true;
@@ -1420,7 +1420,7 @@ namespace ClassLibrary1
         // Priorities are adjusted only for maps loaded from .agv files.
         if (System.IO.Path.GetExtension(url) == ".agv")
         {
-          bool resulre = oMPMapInfo.ChangePriority();
+          oMPMapInfo.ChangePriority();
         }
         this.mapFilePath = url;
         RepositoryDetailMenu();
@@ -1439,7 +1439,7 @@ namespace ClassLibrary1
       exitapplication = true;
       if (drawmap == true)
       {
-        bool effect = shutdownevent.Set();
+        shutdownevent.Set();
         // Busy-waits until the render thread finishes after the abort is signalled.
         while (drawmap == true)
         {
@@ -1448,7 +1448,7 @@ namespace ClassLibrary1
       }
       if (buildgraf == true)
       {
-        bool effect = generateeventnull.Set();
+        generateeventnull.Set();
         while (buildgraf == true)
         {
           Thread.Sleep(1);
@@ -1507,7 +1507,7 @@ namespace ClassLibrary1
       ssettingsformaps.DeltaMouseY = Dmy;
       ssettingsformaps.Zoom = meinzoom;
 
-      bool rde = oMPMapInfo.GeoToScreen(latitude, longitude, valuePD, ssettingsformaps);
+      oMPMapInfo.GeoToScreen(latitude, longitude, valuePD, ssettingsformaps);
       if (valuePD.Longitude < 0 ||
           valuePD.Latitude < 0 ||
           valuePD.Longitude > this.Width ||
@@ -1754,7 +1754,7 @@ namespace ClassLibrary1
 
       if (buildgraf == true)
       {
-        bool effect = generateeventnull.Set();
+        generateeventnull.Set();
         while (buildgraf == true)
         {
           Thread.Sleep(1);
@@ -1816,7 +1816,7 @@ namespace ClassLibrary1
           TimeSpan span = System.DateTime.Now.Subtract(lastDraw);
           if (span.TotalMilliseconds > 100)
           {
-            bool effect = shutdownevent.Set();
+            shutdownevent.Set();
           }
         }
         Thread.Sleep(1);
@@ -1938,7 +1938,7 @@ namespace ClassLibrary1
 
       PointDouble astartp = new PointDouble();
 
-      bool resultir = oMPMapInfo.GeoToScreen(akt_latitude, oMPMapInfo.MaxLng, astartp, ssettingsformaps);
+      oMPMapInfo.GeoToScreen(akt_latitude, oMPMapInfo.MaxLng, astartp, ssettingsformaps);
 
       // разница между концом и началом карты
       double temp_rationarc = CalculateDistance(akt_latitude, oMPMapInfo.MinLng,
@@ -1971,8 +1971,8 @@ namespace ClassLibrary1
       Graphics graph = Graphics.FromImage(MyImage);
       graph.Clear(backgroundColor);
       SettingsVectorMaps ssettingsmap = param.ssettingsformaps;
-      bool resulsp = oMPMapInfo.SetParameters(ssettingsmap);
-      bool resultsp = oMPMapInfo.DrawMap(MyImage, 0, 0, ssettingsmap);
+      oMPMapInfo.SetParameters(ssettingsmap);
+      oMPMapInfo.DrawMap(MyImage, 0, 0, ssettingsmap);
 
       graph.SmoothingMode = SmoothingMode.AntiAlias;
       graph.PixelOffsetMode = PixelOffsetMode.HighQuality;
@@ -2154,7 +2154,7 @@ namespace ClassLibrary1
                 bool rem = oMPMapInfo.GeoToScreen(arrTTD[N_cnt].Lat, arrTTD[N_cnt].Lng, valuePD, settingsmap);
                 points[N_cnt] = new System.Drawing.Point((int)valuePD.Longitude, (int)valuePD.Latitude);
               }
-              bool resulsd = PredigrendForOneCheckpoint(grapMap, points, colorpenmy, widthpen, width_graph, height_graph);
+              PredigrendForOneCheckpoint(grapMap, points, colorpenmy, widthpen, width_graph, height_graph);
             }
           }
         }
@@ -2464,8 +2464,8 @@ namespace ClassLibrary1
         PointDouble valuePD1 = new PointDouble();
         PointDouble valuePD0 = new PointDouble();
         PointDouble valuePD2 = Placeholder.MapMercator(latlondouble.MassLatLon[0], latlondouble.RadiusMtr, 0);
-        bool resl1 = oMPMapInfo.GeoToScreen(latlondouble.MassLatLon[0].Latitude, latlondouble.MassLatLon[0].Longitude, valuePD1, settingsmap);
-        bool resl2 = oMPMapInfo.GeoToScreen(valuePD2, valuePD0, settingsmap);
+        oMPMapInfo.GeoToScreen(latlondouble.MassLatLon[0].Latitude, latlondouble.MassLatLon[0].Longitude, valuePD1, settingsmap);
+        oMPMapInfo.GeoToScreen(valuePD2, valuePD0, settingsmap);
         // окружность, то имеет одну точку
         float csizeres = (float)Math.Abs(valuePD0.Latitude - valuePD1.Latitude);
         float leftxres = (float)valuePD1.Longitude - csizeres;
@@ -2510,7 +2510,7 @@ namespace ClassLibrary1
               return strsize;
             }
           }
-          bool resultIPM = oMPMapInfo.GeoToScreen(latlondouble.MassLatLon[n_cnt].Latitude, latlondouble.MassLatLon[n_cnt].Longitude, valuePD, settingsmap);
+          oMPMapInfo.GeoToScreen(latlondouble.MassLatLon[n_cnt].Latitude, latlondouble.MassLatLon[n_cnt].Longitude, valuePD, settingsmap);
           int xres = (int)valuePD.Longitude;
           int yres = (int)valuePD.Latitude;
           if (n_cnt == 0)
