@@ -206,8 +206,8 @@ namespace Maler
 						  tmpPalItem.PalIndex = pi;
 						  tmpPalItem.FilledIndex = false;
 						  tmpPalItem.LayerIndex = tmpL12[I + 3] & 0xFF;
-						  // Line records use three ints per vertex while only the first two are
-						  // read as coordinates; 2 vertices give 8 + 6 = 14 ints.
+						  // Line records hold the x,y pairs and then one more int per vertex;
+						  // 2 vertices give 8 + 6 = 14 ints.
 						  I += numpixelsitems * 3 + 8;
 						  if (I < 0)
 							  break;

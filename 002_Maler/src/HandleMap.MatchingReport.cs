@@ -197,8 +197,8 @@ namespace Maler
 							}
 						}
 
-						// Each index record is 8 header ints followed by nTile coordinate pairs,
-						// yet the step reserves 3 ints per point. The stride must stay in step
+						// Each index record is 8 header ints, nTile coordinate pairs and then one
+						// more int per point, so the step is 3 ints per point. The stride must stay in step
 						// with how SecondIndexes is laid out, or every later record is read from
 						// the wrong offset.
 						iik += nTile * 3 + 8;

@@ -121,9 +121,9 @@ namespace Maler
 		                int indxstr = 0;
                         #region Цикл по всем улицам и точкам
 		                // Each polyline record in the array is a header with the point count at +1
-		                // and the bounding box at +4..+7, followed by points from +8. The index
-		                // advances by countPoint*3 + 8, so each point takes three ints of which x
-		                // and y are the first two. indxstr counts records and must be advanced on
+		                // and the bounding box at +4..+7, followed by the x,y pairs from +8 and then
+		                // one node id per point, so the index advances by countPoint*3 + 8.
+		                // indxstr counts records and must be advanced on
 		                // every path to stay aligned with cDataInfPolyline and the name array.
 		                while (indx < cCounterIntMassPolyline)
 		                {
