@@ -224,46 +224,46 @@ namespace Maler
 			{
 				return false;
 			}
-			byte[] array = new byte[CountByte];
+			byte[] block = new byte[CountByte];
 			stream.Position = (long)CountStep;
-			stream.Read(array, 0, array.Length);
+			stream.Read(block, 0, block.Length);
 			// Decrypts in place. This must happen before the split on zero bytes, because the
 			// terminators are encrypted too.
-			GostAlgorithm.gostofb(array, 0, array, 0, array.Length);
+			GostAlgorithm.gostofb(block, 0, block, 0, block.Length);
 			CountStep += CountByte;
-			int num = 0;
+			int pos = 0;
 			count += offset;
 			int i = offset;
-			int num2 = num;
-			int num4 = 0;
+			int start = pos;
+			int found = 0;
 			while (i < count)
 			{
-				while (num < CountByte)
+				while (pos < CountByte)
 				{
-					if (array[num] == 0)
+					if (block[pos] == 0)
 					{
-						int num3 = num - num2;
-						if (num3 > 0)
+						int length = pos - start;
+						if (length > 0)
 						{
-							arrayStrings[i] = Encoding.GetEncoding(1251).GetString(array, num2, num3);
+							arrayStrings[i] = Encoding.GetEncoding(1251).GetString(block, start, length);
 						}
 						else
 						{
 							arrayStrings[i] = string.Empty;
 						}
-						num4++;
-						num++;
-						num2 = num;
+						found++;
+						pos++;
+						start = pos;
 						break;
 					}
-					num++;
+					pos++;
 				}
 				i++;
 			}
-			array = null;
+			block = null;
 			// Succeeds only if parsing ended within the last 4 bytes, which can only be round-up
 			// padding. If fewer terminators are found than count, this returns false.
-			return num4 == count - offset && num >= CountByte - 4;
+			return found == count - offset && pos >= CountByte - 4;
 		}
 
 		/// <summary>
@@ -302,7 +302,7 @@ namespace Maler
 
 		/// <summary>
 		/// Unicode version of the block reader. Offset is always 0, and terminators count only at
-		/// even byte offsets. The result also needs num &lt;= CountByte.
+		/// even byte offsets. The result also needs pos &lt;= CountByte.
 		/// </summary>
 		internal bool ReadArrayStringsAndDecryption_Unicode(Stream stream, string[] arrayStrings, int count, int CountByte, ref int CountStep, GOSTAlgorithm GostAlgorithm)
 		{
@@ -323,41 +323,41 @@ namespace Maler
 			{
 				return false;
 			}
-			byte[] array = new byte[CountByte];
+			byte[] block = new byte[CountByte];
 			stream.Position = (long)CountStep;
-			stream.Read(array, 0, array.Length);
-			GostAlgorithm.gostofb(array, 0, array, 0, array.Length);
+			stream.Read(block, 0, block.Length);
+			GostAlgorithm.gostofb(block, 0, block, 0, block.Length);
 			CountStep += CountByte;
-			int num = 0;
+			int pos = 0;
 			int i = 0;
-			int num2 = num;
-			int num4 = 0;
+			int start = pos;
+			int found = 0;
 			while (i < count)
 			{
-				while (num < CountByte)
+				while (pos < CountByte)
 				{
-					if (num % 2 == 0 && array[num] == 0 && array[num + 1] == 0)
+					if (pos % 2 == 0 && block[pos] == 0 && block[pos + 1] == 0)
 					{
-						int num3 = num - num2;
-						if (num3 > 0)
+						int length = pos - start;
+						if (length > 0)
 						{
-							arrayStrings[i] = Encoding.Default.GetString(Encoding.Convert(Encoding.Unicode, Encoding.Default, array, num2, num3));
+							arrayStrings[i] = Encoding.Default.GetString(Encoding.Convert(Encoding.Unicode, Encoding.Default, block, start, length));
 						}
 						else
 						{
 							arrayStrings[i] = string.Empty;
 						}
-						num4++;
-						num += 2;
-						num2 = num;
+						found++;
+						pos += 2;
+						start = pos;
 						break;
 					}
-					num++;
+					pos++;
 				}
 				i++;
 			}
-			array = null;
-			return num4 == count && num >= CountByte - 4 && num <= CountByte;
+			block = null;
+			return found == count && pos >= CountByte - 4 && pos <= CountByte;
 		}
 
 		/// <summary>
@@ -769,54 +769,54 @@ namespace Maler
 		/// </summary>
 		internal bool CreationSingleObject(VectorMapAbstract H, string stringData, TypeGeoObject linePolygon, int type, string Label, string FileStreet, int mpLevel, int IntCityIdx, bool VnutrenniiPolygon, BaseLoader.FindGeoSizeMap InFindStringClass, int SpLim, int OneWay, int classofroad, List<BaseLoader.NodeSettings> NodeMalerReadIn, List<string>[] StringMass, List<string>[] AllInf, List<int>[] IntMass)
 		{
-			string[] array = stringData.Replace(" ", "").TrimEnd(new char[] { ')' }).TrimStart(new char[] { '(' }).Replace("),(", ",").Split(new char[] { ',' });
+			string[] tokens = stringData.Replace(" ", "").TrimEnd(new char[] { ')' }).TrimStart(new char[] { '(' }).Replace("),(", ",").Split(new char[] { ',' });
 			// The point count starts from the token count and is set to the stored pairs after parsing.
-			int num = array.Length / 2;
-			double num2 = InFindStringClass.Xmax;
-			double num3 = InFindStringClass.Ymax;
-			double num4 = InFindStringClass.Xmin;
-			double num5 = InFindStringClass.Ymin;
+			int pointCount = tokens.Length / 2;
+			double xmax = InFindStringClass.Xmax;
+			double ymax = InFindStringClass.Ymax;
+			double xmin = InFindStringClass.Xmin;
+			double ymin = InFindStringClass.Ymin;
 			if (linePolygon == TypeGeoObject.POLYLINE)
 			{
 				// Packed flags: speed limit 0 to 7 in bits 17 to 19, one-way from bit 20, road
 				// class 0 to 4 from bit 21. Out-of-range limit or class values are left out.
-				int num6 = (SpLim > -1 && SpLim < 8) ? (SpLim << 17) : 0;
-				int num7 = 0;
-				num6 |= OneWay << 20;
+				int flags = (SpLim > -1 && SpLim < 8) ? (SpLim << 17) : 0;
+				int flagsToo = 0;
+				flags |= OneWay << 20;
 				if (classofroad > -1 && classofroad < 5)
 				{
-					num6 |= classofroad << 21;
+					flags |= classofroad << 21;
 				}
 				List<int> list = IntMass[mpLevel];
-				int position = this.SetObjectHeader(H.CounterIntMassPolyline[mpLevel], list, type, num, IntCityIdx, num6, num7, 0.0, 0.0, 0.0, 0.0);
-				int num8 = array.Length - 1;
+				int position = this.SetObjectHeader(H.CounterIntMassPolyline[mpLevel], list, type, pointCount, IntCityIdx, flags, flagsToo, 0.0, 0.0, 0.0, 0.0);
+				int lastToken = tokens.Length - 1;
 				int i = 0;
-				while (i < num8)
+				while (i < lastToken)
 				{
-					double num9;
-					if (double.TryParse(array[i++], NumberStyles.Number, CultureInfo.InvariantCulture, out num9))
+					double latitude;
+					if (double.TryParse(tokens[i++], NumberStyles.Number, CultureInfo.InvariantCulture, out latitude))
 					{
-						double num10;
-						if (double.TryParse(array[i++], NumberStyles.Number, CultureInfo.InvariantCulture, out num10))
+						double longitude;
+						if (double.TryParse(tokens[i++], NumberStyles.Number, CultureInfo.InvariantCulture, out longitude))
 						{
-							if (num4 > num10)
+							if (xmin > longitude)
 							{
-								num4 = num10;
+								xmin = longitude;
 							}
-							if (num2 < num10)
+							if (xmax < longitude)
 							{
-								num2 = num10;
+								xmax = longitude;
 							}
-							if (num5 > num9)
+							if (ymin > latitude)
 							{
-								num5 = num9;
+								ymin = latitude;
 							}
-							if (num3 < num9)
+							if (ymax < latitude)
 							{
-								num3 = num9;
+								ymax = latitude;
 							}
-							list.Add(Convert.ToInt32(num10 * 10000000.0));
-							list.Add(Convert.ToInt32(num9 * 10000000.0));
+							list.Add(Convert.ToInt32(longitude * 10000000.0));
+							list.Add(Convert.ToInt32(latitude * 10000000.0));
 							position += 2;
 						}
 					}
@@ -825,39 +825,39 @@ namespace Maler
 						i++;
 					}
 				}
-				num = (position - H.CounterIntMassPolyline[mpLevel] - 8) / 2;
-				list[list.Count - num * 2 - 7] = num;
+				pointCount = (position - H.CounterIntMassPolyline[mpLevel] - 8) / 2;
+				list[list.Count - pointCount * 2 - 7] = pointCount;
 				// NodeMalerReadIn must be sorted by ascending point number, because it is walked
 				// once alongside the points. Points with no node get -1. MaxNodeId tracks the
 				// largest node id seen.
 				if (NodeMalerReadIn.Count > 0)
 				{
-					int num11 = 0;
-					for (int j = 0; j < num; j++)
+					int node = 0;
+					for (int j = 0; j < pointCount; j++)
 					{
-						if (num11 < NodeMalerReadIn.Count && NodeMalerReadIn[num11].number == j)
+						if (node < NodeMalerReadIn.Count && NodeMalerReadIn[node].number == j)
 						{
-							int num12 = NodeMalerReadIn[num11++].nodeid;
-							if (H.MaxNodeId < num12)
+							int nodeId = NodeMalerReadIn[node++].nodeid;
+							if (H.MaxNodeId < nodeId)
 							{
-								H.MaxNodeId = num12;
+								H.MaxNodeId = nodeId;
 							}
-							list.Add(num12);
+							list.Add(nodeId);
 						}
 						else
 						{
 							list.Add(-1);
 						}
 					}
-					position += num;
+					position += pointCount;
 				}
 				else
 				{
-					for (int k = 0; k < num; k++)
+					for (int k = 0; k < pointCount; k++)
 					{
 						list.Add(-1);
 					}
-					position += num;
+					position += pointCount;
 				}
 				StringMass[mpLevel].Add(Label);
 				AllInf[mpLevel].Add(FileStreet);
@@ -868,39 +868,39 @@ namespace Maler
 			{
 				// Bit 16 marks an inner polygon. It cannot collide with the city index, which is
 				// masked to 16 bits in SetObjectHeader.
-				int num13 = VnutrenniiPolygon ? 65536 : 0;
-				int num14 = 0;
+				int flags = VnutrenniiPolygon ? 65536 : 0;
+				int flagsToo = 0;
 				List<int> list = IntMass[mpLevel];
-				int num15 = this.SetObjectHeader(H.CounterIntMassPolygone[mpLevel], list, type, num, IntCityIdx, num13, num14, 0.0, 0.0, 0.0, 0.0);
-				int num16 = array.Length - 1;
+				int position = this.SetObjectHeader(H.CounterIntMassPolygone[mpLevel], list, type, pointCount, IntCityIdx, flags, flagsToo, 0.0, 0.0, 0.0, 0.0);
+				int lastToken = tokens.Length - 1;
 				int l = 0;
-				while (l < num16)
+				while (l < lastToken)
 				{
-					double num9;
-					if (double.TryParse(array[l++], NumberStyles.Number, CultureInfo.InvariantCulture, out num9))
+					double latitude;
+					if (double.TryParse(tokens[l++], NumberStyles.Number, CultureInfo.InvariantCulture, out latitude))
 					{
-						double num10;
-						if (double.TryParse(array[l++], NumberStyles.Number, CultureInfo.InvariantCulture, out num10))
+						double longitude;
+						if (double.TryParse(tokens[l++], NumberStyles.Number, CultureInfo.InvariantCulture, out longitude))
 						{
-							if (num4 > num10)
+							if (xmin > longitude)
 							{
-								num4 = num10;
+								xmin = longitude;
 							}
-							if (num2 < num10)
+							if (xmax < longitude)
 							{
-								num2 = num10;
+								xmax = longitude;
 							}
-							if (num5 > num9)
+							if (ymin > latitude)
 							{
-								num5 = num9;
+								ymin = latitude;
 							}
-							if (num3 < num9)
+							if (ymax < latitude)
 							{
-								num3 = num9;
+								ymax = latitude;
 							}
-							list.Add(Convert.ToInt32(num10 * 10000000.0));
-							list.Add(Convert.ToInt32(num9 * 10000000.0));
-							num15 += 2;
+							list.Add(Convert.ToInt32(longitude * 10000000.0));
+							list.Add(Convert.ToInt32(latitude * 10000000.0));
+							position += 2;
 						}
 					}
 					else
@@ -910,46 +910,46 @@ namespace Maler
 				}
 				StringMass[mpLevel].Add(Label);
 				AllInf[mpLevel].Add(FileStreet);
-				num = (num15 - H.CounterIntMassPolygone[mpLevel] - 8) / 2;
-				list[list.Count - num * 2 - 7] = num;
-				H.CounterIntMassPolygone[mpLevel] = num15;
+				pointCount = (position - H.CounterIntMassPolygone[mpLevel] - 8) / 2;
+				list[list.Count - pointCount * 2 - 7] = pointCount;
+				H.CounterIntMassPolygone[mpLevel] = position;
 				H.CounterStringPolygone[mpLevel]++;
 			}
 			else if (linePolygon == TypeGeoObject.POINTERS)
 			{
-				int num17 = 0;
-				int num18 = 0;
+				int flags = 0;
+				int flagsToo = 0;
 				List<int> list = IntMass[mpLevel];
-				int num19 = this.SetObjectHeader(H.CounterIntMassPointers[mpLevel], list, type, num, IntCityIdx, num17, num18, 0.0, 0.0, 0.0, 0.0);
-				int num20 = array.Length - 1;
+				int position = this.SetObjectHeader(H.CounterIntMassPointers[mpLevel], list, type, pointCount, IntCityIdx, flags, flagsToo, 0.0, 0.0, 0.0, 0.0);
+				int lastToken = tokens.Length - 1;
 				int m = 0;
-				while (m < num20)
+				while (m < lastToken)
 				{
-					double num9;
-					if (double.TryParse(array[m++], NumberStyles.Number, CultureInfo.InvariantCulture, out num9))
+					double latitude;
+					if (double.TryParse(tokens[m++], NumberStyles.Number, CultureInfo.InvariantCulture, out latitude))
 					{
-						double num10;
-						if (double.TryParse(array[m++], NumberStyles.Number, CultureInfo.InvariantCulture, out num10))
+						double longitude;
+						if (double.TryParse(tokens[m++], NumberStyles.Number, CultureInfo.InvariantCulture, out longitude))
 						{
-							if (num4 > num10)
+							if (xmin > longitude)
 							{
-								num4 = num10;
+								xmin = longitude;
 							}
-							if (num2 < num10)
+							if (xmax < longitude)
 							{
-								num2 = num10;
+								xmax = longitude;
 							}
-							if (num5 > num9)
+							if (ymin > latitude)
 							{
-								num5 = num9;
+								ymin = latitude;
 							}
-							if (num3 < num9)
+							if (ymax < latitude)
 							{
-								num3 = num9;
+								ymax = latitude;
 							}
-							list.Add(Convert.ToInt32(num10 * 10000000.0));
-							list.Add(Convert.ToInt32(num9 * 10000000.0));
-							num19 += 2;
+							list.Add(Convert.ToInt32(longitude * 10000000.0));
+							list.Add(Convert.ToInt32(latitude * 10000000.0));
+							position += 2;
 						}
 					}
 					else
@@ -959,15 +959,15 @@ namespace Maler
 				}
 				StringMass[mpLevel].Add(Label);
 				AllInf[mpLevel].Add(FileStreet);
-				num = (num19 - H.CounterIntMassPointers[mpLevel] - 8) / 2;
-				list[list.Count - num * 2 - 7] = num;
-				H.CounterIntMassPointers[mpLevel] = num19;
+				pointCount = (position - H.CounterIntMassPointers[mpLevel] - 8) / 2;
+				list[list.Count - pointCount * 2 - 7] = pointCount;
+				H.CounterIntMassPointers[mpLevel] = position;
 				H.CounterStringPointers[mpLevel]++;
 			}
-			InFindStringClass.Xmax = num2;
-			InFindStringClass.Ymax = num3;
-			InFindStringClass.Xmin = num4;
-			InFindStringClass.Ymin = num5;
+			InFindStringClass.Xmax = xmax;
+			InFindStringClass.Ymax = ymax;
+			InFindStringClass.Xmin = xmin;
+			InFindStringClass.Ymin = ymin;
 			return true;
 		}
 
