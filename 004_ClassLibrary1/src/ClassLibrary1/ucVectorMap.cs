@@ -2463,7 +2463,7 @@ namespace ClassLibrary1
         // проекции на экран
         PointDouble valuePD1 = new PointDouble();
         PointDouble valuePD0 = new PointDouble();
-        PointDouble valuePD2 = Placeholder.MapMercator(latlondouble.MassLatLon[0], latlondouble.RadiusMtr, 0);
+        PointDouble valuePD2 = GreatCircle.PointAtDistance(latlondouble.MassLatLon[0], latlondouble.RadiusMtr, 0);
         oMPMapInfo.GeoToScreen(latlondouble.MassLatLon[0].Latitude, latlondouble.MassLatLon[0].Longitude, valuePD1, settingsmap);
         oMPMapInfo.GeoToScreen(valuePD2, valuePD0, settingsmap);
         // окружность, то имеет одну точку

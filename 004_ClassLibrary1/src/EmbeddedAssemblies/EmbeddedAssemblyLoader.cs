@@ -39,13 +39,13 @@ namespace EmbeddedAssemblies
         }
     }
 
-    internal class Placeholder
+    internal class GreatCircle
     {
         /// <summary>
         /// The point the given distance in metres away along the bearing (radians), on a sphere of
         /// the WGS84 major axis; the same maths as VectorMap.BackVincenty.
         /// </summary>
-        internal static GeoClasses.PointDouble MapMercator(Shared.LatLonDouble center, double distance, double azimuth)
+        internal static GeoClasses.PointDouble PointAtDistance(Shared.LatLonDouble center, double distance, double azimuth)
         {
             double lat1 = center.Latitude * Math.PI / 180.0;
             double lon1 = center.Longitude * Math.PI / 180.0;
