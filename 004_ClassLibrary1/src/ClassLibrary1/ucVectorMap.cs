@@ -2470,8 +2470,8 @@ namespace ClassLibrary1
         float csizeres = (float)Math.Abs(valuePD0.Latitude - valuePD1.Latitude);
         float leftxres = (float)valuePD1.Longitude - csizeres;
         float topyres = (float)valuePD1.Latitude - csizeres;
-        minxres = (int)((float)valuePD1.Longitude - csizeres);
-        minyres = (int)((float)valuePD1.Latitude - csizeres);
+        minxres = (int)leftxres;
+        minyres = (int)topyres;
         maxxres = (int)((float)valuePD1.Longitude + csizeres);
         maxyres = (int)((float)valuePD1.Latitude + csizeres);
         // происходит вывод на экран
